@@ -1,0 +1,498 @@
+namespace DravoTec.NetIEClient.Annotation
+{
+    using DravoTec.NetIEClient.Internal;
+    using System;
+    using System.Drawing;
+    using System.Security;
+    using System.Windows.Forms;
+
+    public class AnnotationText : AnnotationObject
+    {
+        internal int rotationQuarter;
+        internal Font activeFont;
+        internal Font savedFont;
+        internal TextBox editor;
+        internal string content = "Text";
+        internal Color textColorValue = Color.Black;
+        internal StringAlignment horizontalAlign = StringAlignment.Near;
+        internal StringAlignment verticalAlign = StringAlignment.Near;
+        internal bool sizeStale = false;
+        private DrawTextStyles mTextStyle = DrawTextStyles.WordWrap;
+
+        public AnnotationText()
+        {
+            mTextStyle = DrawTextStyles.WordWrap;
+        }
+
+        public AnnotationText(string text) : this()
+        {
+            this.content = text;
+            SizeToFit();
+        }
+
+        protected override void CommitBounds(bool reAttach)
+        {
+            base.CommitBounds(reAttach);
+            UpdateEditorBounds();
+        }
+
+        protected override void IntPaint(IGraphicsEx gx, bool hitTest, Rectangle r)
+        {
+            Rectangle rectToDraw = NormalizeRectangle(r);
+            gx.FillRectangle(base.FillBrush, rectToDraw.X, rectToDraw.Y, rectToDraw.Width, rectToDraw.Height);
+            gx.DrawRectangle(base.BorderPen, rectToDraw.X, rectToDraw.Y, rectToDraw.Width, rectToDraw.Height);
+            // The current object is cleared while the text is drawn and put back afterwards, so
+            // the text drawing is not recorded under this annotation's object.
+            object obj2 = gx.CurrentObject;
+            if (obj2 != null)
+            {
+                gx.CurrentObject = null;
+            }
+            DrawContent(gx);
+            if (obj2 != null)
+            {
+                gx.CurrentObject = obj2;
+            }
+        }
+
+        protected virtual void SizeToFit(System.Drawing.Graphics g)
+        {
+            Size proposedSize = g.MeasureString(content, MyFont).ToSize();
+            // At odd quarter turns the text runs vertically, so the measured width and height swap
+            // places.
+            if ((rotationQuarter & 1) == 1)
+            {
+                int width = proposedSize.Width;
+                proposedSize.Width = proposedSize.Height;
+                proposedSize.Height = width;
+            }
+            Rectangle boundsField = base.ObjectRect;
+            // Room is left for the border on both sides plus one pixel; a 50 pixel wide text with
+            // a 2 pixel border gives a width of 55.
+            boundsField.Width = (proposedSize.Width + (base.BorderLine.Width * 2)) + 1;
+            boundsField.Height = (proposedSize.Height + (base.BorderLine.Width * 2)) + 1;
+            base.ObjectRect = boundsField;
+            // The flag is cleared before CommitBounds, which also moves the editor to the new
+            // bounds.
+            sizeStale = false;
+            CommitBounds(false);
+        }
+
+        internal void DrawContent(IGraphicsEx eng)
+        {
+            Rectangle textRect = TextRect;
+            // The centre is rounded up, so a rectangle from 0 to 9 turns about 5 rather than 4.
+            Point point = new Point((textRect.Left + textRect.Right + 1) / 2, (textRect.Top + textRect.Bottom + 1) / 2);
+            textRect.Offset(-point.X, -point.Y);
+            for (int i = 0; i < rotationQuarter; i++)
+            {
+                // Each pass turns the centre-relative rectangle a quarter turn, so a rotation of 1
+                // swaps width and height and 2 flips both axes; the offsets before and after make
+                // the turn happen about the text centre.
+                textRect = Rectangle.FromLTRB(-textRect.Top, textRect.Left, -textRect.Bottom, textRect.Right);
+            }
+            textRect.Offset(point.X, point.Y);
+            textRect = NormalizeRectangle(textRect);
+            // The angle is given in tenths of a degree, so quarter 1 becomes 900 and quarter 3
+            // becomes 2700.
+            using (DrawText text = new DrawText(textColorValue, horizontalAlign, verticalAlign, mTextStyle, rotationQuarter * 900, true))
+            {
+                text.DrawString(eng, MyFont, this.content, ref textRect);
+            }
+        }
+
+        internal override void ResizeBy(int x, int y, bool bol, HitFlag flag, bool transparentColor)
+        {
+            base.ResizeBy(x, y, bol, flag, transparentColor);
+            // A manual resize overrides any pending fit, so it is not undone later by SetOwner.
+            sizeStale = false;
+        }
+
+        internal void UpdateEditorBounds()
+        {
+            if (editor != null)
+            {
+                Rectangle textRect = TextRect;
+                editor.Location = new Point(textRect.X, textRect.Y);
+                editor.Width = textRect.Width;
+                editor.Height = textRect.Height;
+                editor.Refresh();
+            }
+        }
+
+        internal void FocusEditor()
+        {
+            try
+            {
+                if (editor != null)
+                {
+                    editor.Focus();
+                    editor.SelectAll();
+                }
+            }
+            catch (SecurityException)
+            {
+            }
+        }
+
+        internal override void SetOwner(Annotations annotations)
+        {
+            base.SetOwner(annotations);
+            // A resize that was put off while the label had no owner is done here.
+            if (sizeStale)
+            {
+                SizeToFit();
+            }
+            // With no container the editor has no window to sit in, so any open editor is closed.
+            if (base.Container == null)
+            {
+                OnSelectionChanged(false);
+            }
+        }
+
+        internal override HitFlag HitTestPixel(Point pos)
+        {
+            if (!base.IsVisible)
+            {
+                return HitFlag.NoHit;
+            }
+            Rectangle empty = Rectangle.Empty;
+            HitFlag hitFlag = HitTest(pos);
+            if (hitFlag > HitFlag.NoHit)
+            {
+                return hitFlag;
+            }
+            // The text area counts as an edit hit only while no editor is open and editing is
+            // allowed.
+            if ((editor == null) && ((AllowFlags & AnnotationFlags.Edit) == AnnotationFlags.Edit))
+            {
+                empty = TextRect;
+                if (empty.Contains(pos))
+                {
+                    return HitFlag.EditText;
+                }
+            }
+            empty = DisplayBounds;
+            // The select area reaches 3 pixels past the bounds so that thin labels are easier to
+            // pick.
+            empty.Inflate(3, 3);
+            if (!empty.Contains(pos))
+            {
+                return HitFlag.NoHit;
+            }
+            hitFlag = HitFlag.Select;
+            if ((AllowFlags & AnnotationFlags.Selected) == AnnotationFlags.Selected)
+            {
+                hitFlag |= HitFlag.Select | HitFlag.Move;
+            }
+            if ((AllowFlags & AnnotationFlags.Edit) == AnnotationFlags.Edit)
+            {
+                hitFlag |= HitFlag.Modify;
+            }
+            return hitFlag;
+        }
+
+        internal override void OnSelectionChanged(bool onOff)
+        {
+            Control control;
+            // This does nothing when the asked state already matches whether an editor exists, so
+            // each editor is created and removed only once.
+            if (onOff == (this.editor != null))
+            {
+                return;
+            }
+            if (!onOff)
+            {
+                TextBox editor = this.editor;
+                // The edited text is read back through the selection before the box is removed,
+                // and it becomes the label's content.
+                editor.SelectAll();
+                content = editor.SelectedText;
+                // Hiding, removing and refocusing can throw SecurityException when running with
+                // partial trust; those steps are skipped and the editor is still let go.
+                try
+                {
+                    this.editor.Hide();
+                    this.editor.Parent.Controls.Remove(this.editor);
+                }
+                catch (SecurityException)
+                {
+                }
+                this.editor = null;
+                try
+                {
+                    control = (Control) base.Container.Window;
+                    control.Parent.Focus();
+                }
+                catch (SecurityException)
+                {
+                }
+            }
+            else
+            {
+                this.editor = new TextBox();
+                this.editor.Font = MyFont;
+                this.editor.Location = new Point(0, 0);
+                this.editor.Text = content;
+                this.editor.BorderStyle = BorderStyle.None;
+                this.editor.AcceptsReturn = true;
+                this.editor.Multiline = true;
+                // The editor takes the fill colour at full opacity so it matches the label. A
+                // transparent fill gives white instead.
+                Color color = (base.FillColor != Color.Transparent) ? Color.FromArgb(0xff, base.FillColor) : Color.White;
+                this.editor.BackColor = color;
+                // Without word wrap the editor shows scroll bars so that long lines can still be
+                // reached.
+                if ((mTextStyle & DrawTextStyles.WordWrap) != 0)
+                {
+                    this.editor.WordWrap = true;
+                }
+                else
+                {
+                    this.editor.ScrollBars = ScrollBars.Both;
+                }
+                // The bounds are set before the editor is parented, so it appears at the text area
+                // and not at the origin.
+                UpdateEditorBounds();
+                this.editor.Parent = (Control) base.Container.Window;
+                this.editor.Show();
+                FocusEditor();
+            }
+            Invalidate();
+        }
+
+        internal override void RotateBounds(bool onOff, Point moveDistance)
+        {
+            // Adding 3 modulo 4 is the same as taking away one quarter, so onOff turns one way and
+            // its opposite turns the other, and the value always stays between 0 and 3.
+            this.rotationQuarter = (this.rotationQuarter + (onOff ? 3 : 1)) % 4;
+            base.RotateBounds(onOff, moveDistance);
+        }
+
+        internal override bool ApplyDrag(Point from, Point to)
+        {
+            bool flag = base.ApplyDrag(from, to);
+            if (flag && (from.Y < to.Y))
+            {
+                Font myFont = MyFont;
+                // The font from before the drag is kept so that RestoreBounds can put it back if
+                // the drag is cancelled.
+                this.savedFont = activeFont;
+                // The point size is turned into pixels at 96 per inch and scaled by from.Y / to.Y;
+                // a 12 point font is 16 pixels, and a drag from 100 to 200 gives 8 pixels. It runs
+                // only when the drag moves downward and the base drag succeeded.
+                this.activeFont = new Font(myFont.FontFamily, ((myFont.SizeInPoints * 96f) / 72f) * from.Y / to.Y, myFont.Style, GraphicsUnit.Pixel, myFont.GdiCharSet, myFont.GdiVerticalFont);
+            }
+            return flag;
+        }
+
+        internal override void RestoreBounds()
+        {
+            base.RestoreBounds();
+            if (savedFont != null)
+            {
+                activeFont = savedFont;
+                savedFont = null;
+            }
+        }
+
+        protected override void Serialize(bool saving, IPersistBase pers)
+        {
+            base.Serialize(saving, pers);
+            pers.Serialize("Orientation", ref this.rotationQuarter, 0);
+            // Enum values go through the persist call boxed as Enum and are cast back, with
+            // WordWrap and Near as the defaults.
+            this.mTextStyle = (DrawTextStyles)pers.Serialize("TextStyle", (Enum) mTextStyle, (Enum) DrawTextStyles.WordWrap);
+            pers.Serialize("Text", ref content);
+            pers.Serialize("TextColor", ref textColorValue);
+            pers.Serialize("Font", ref activeFont);
+            this.horizontalAlign = (StringAlignment)pers.Serialize("Align", (Enum) this.horizontalAlign, (Enum) StringAlignment.Near);
+            this.verticalAlign = (StringAlignment)pers.Serialize("LineAlignment", (Enum) this.verticalAlign, (Enum) StringAlignment.Near);
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (activeFont != null)
+            {
+                activeFont.Dispose();
+                activeFont = null;
+            }
+            base.Dispose(disposing);
+        }
+
+        protected Font MyFont
+        {
+            get
+            {
+                // An explicit font wins; otherwise the container default is used, and this is null
+                // when there is no container.
+                if (activeFont != null)
+                {
+                    return activeFont;
+                }
+                if (base.Container == null)
+                {
+                    return null;
+                }
+                return base.Container.DefaultFont();
+            }
+        }
+
+        protected virtual Rectangle TextRect
+        {
+            get
+            {
+                Rectangle boundsField = this.DisplayBounds;
+                // The text area sits inside the border by its width on each side.
+                boundsField.Inflate(-base.BorderLine.Width, -base.BorderLine.Width);
+                return boundsField;
+            }
+        }
+
+        public string Text
+        {
+            get
+            {
+                return content;
+            }
+            set
+            {
+                content = value;
+                SizeToFit();
+            }
+        }
+
+        public Font Font
+        {
+            get
+            {
+                return activeFont;
+            }
+            set
+            {
+                activeFont = value;
+                SizeToFit();
+            }
+        }
+
+        public Color TextColor
+        {
+            get
+            {
+                return textColorValue;
+            }
+            set
+            {
+                textColorValue = value;
+            }
+        }
+
+        public StringAlignment Align
+        {
+            get
+            {
+                return this.horizontalAlign;
+            }
+            set
+            {
+                this.horizontalAlign = value;
+            }
+        }
+
+        public StringAlignment LineAlignment
+        {
+            get
+            {
+                return this.verticalAlign;
+            }
+            set
+            {
+                this.verticalAlign = value;
+            }
+        }
+
+        public int Orientation
+        {
+            get
+            {
+                return this.rotationQuarter;
+            }
+            set
+            {
+                this.rotationQuarter = value;
+            }
+        }
+
+        /// <summary>
+        /// With no owner there is no Graphics to measure with, so the resize waits until SetOwner
+        /// sees sizeStale.
+        /// </summary>
+        public void SizeToFit()
+        {
+            if (base.OwnerCollection != null)
+            {
+                SizeToFit(base.OwnerCollection.MeasureGraphics);
+            }
+            else
+            {
+                sizeStale = true;
+            }
+        }
+
+        public bool WordWrap
+        {
+            get
+            {
+                return ((mTextStyle & DrawTextStyles.WordWrap) != 0);
+            }
+            set
+            {
+                if (value)
+                {
+                    mTextStyle |= DrawTextStyles.WordWrap;
+                }
+                else
+                {
+                    mTextStyle &= ~DrawTextStyles.WordWrap;
+                }
+            }
+        }
+
+        public bool Clip
+        {
+            get
+            {
+                // Clip is stored inverted as the NoClip flag, so the default style clips.
+                return ((mTextStyle & DrawTextStyles.NoClip) == 0);
+            }
+            set
+            {
+                if (!value)
+                {
+                    mTextStyle |= DrawTextStyles.NoClip;
+                }
+                else
+                {
+                    mTextStyle &= ~DrawTextStyles.NoClip;
+                }
+            }
+        }
+
+        public bool Active
+        {
+            get
+            {
+                return (editor != null);
+            }
+            set
+            {
+                // Changing Active opens or closes the editor through the same path that selection
+                // uses.
+                if (value != Active)
+                {
+                    OnSelectionChanged(value);
+                }
+            }
+        }
+    }
+}

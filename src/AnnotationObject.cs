@@ -672,9 +672,10 @@ namespace DravoTec.NetIEClient.Annotation {
     }
 
     /// <summary>
-    /// Outlines the in-progress ObjectRect. On OS major version 6 and later the window is refreshed
-    /// and a plain rectangle drawn. Otherwise reversible screen lines are drawn, skipping any edge
-    /// clipped by the client area.
+    /// Outlines the in-progress ObjectRect. On OS major version 6 and later a plain rectangle is
+    /// drawn; this runs inside the window's paint, so refreshing the window here would paint again
+    /// without end. Otherwise reversible screen lines are drawn, skipping any edge clipped by the
+    /// client area.
     /// </summary>
     internal virtual void PaintDragFrame(IGraphicsEx gx) {
       if(!this.IsVisible) return;
@@ -685,7 +686,6 @@ namespace DravoTec.NetIEClient.Annotation {
       Rectangle frame=Rectangle.Intersect(r,client);
       if(AnnotationGeometry.IsEmptyArea(frame)) return;
       if(Environment.OSVersion.Version.Major>=6) {
-        window.Refresh();
         gx.DrawRectangle(Pens.Black,r);
         return;
       }

@@ -270,7 +270,7 @@ namespace DravoTec.NetIEClient.Annotation
 					// Tool commands are addressed as FirstCommand plus nID2, so nID2 indexes
 					// bgTypeValues; entry 0 is null and selects no drawing tool. The array order
 					// must match the NewRectangle..NewPolygon entries in ToolbarButtons.
-					m_owner.List.NewObjectType = bgTypeValues[e.nID2];
+					m_owner.NewObjectType = bgTypeValues[e.nID2];
 					return;
 				//--------------------------------
 				case AnnCommandID.Delete:					
@@ -304,11 +304,11 @@ namespace DravoTec.NetIEClient.Annotation
 					return;
 				//--------------------------------
 				case AnnCommandID.Detach:
-					m_owner.List.Selection.SetAttach((AttachMode)e.nID2);
+					m_owner.List.Selection.SetAttachMode((AttachMode)e.nID2);
 					return;
 				//--------------------------------
 				case AnnCommandID.Copy:
-					m_owner.List.CopySelectedtoClip();
+					m_owner.List.CopyToClipboard();
 					UpdateCommandStates();
 					// After a copy, CanPaste is called so that Paste becomes enabled.
 					CanPaste();
@@ -331,7 +331,7 @@ namespace DravoTec.NetIEClient.Annotation
 						flags = AnnotationFlags.Color;
 					else
 						flags = AnnotationFlags.Selected | AnnotationFlags.Color;
-					m_owner.List.Selection.SetStdAttribute(StdAttr.Enable, 0, flags);
+					m_owner.List.Selection.SetAttribute(StdAttr.Enable, 0, flags);
 					UpdateCommandStates();
 					return;
 				}
@@ -342,7 +342,7 @@ namespace DravoTec.NetIEClient.Annotation
 						case CommandEventNotify.Command:
 							// Menu item positions start at zero but widths start at one, so item 0
 							// sets a width of 1. UpdateCommandStates subtracts one to go back.
-							m_owner.List.Selection.SetStdAttribute(StdAttr.BorderWidth, 0, e.nID2+1);
+							m_owner.List.Selection.SetAttribute(StdAttr.BorderWidth, 0, e.nID2+1);
 							m_owner.List.Draw(true);
 							return;
 						case CommandEventNotify.Measure:
@@ -355,7 +355,7 @@ namespace DravoTec.NetIEClient.Annotation
 					switch (e.nNotify)
 					{
 						case CommandEventNotify.Command:
-							m_owner.List.Selection.SetStdAttribute(StdAttr.BorderStyle, 0, 
+							m_owner.List.Selection.SetAttribute(StdAttr.BorderStyle, 0, 
 								(DashStyle)(e.nID2));
 							m_owner.List.Draw(true);
 							return;
@@ -366,7 +366,7 @@ namespace DravoTec.NetIEClient.Annotation
 					return;
 				//--------------------------------
 				case AnnCommandID.Cut:
-					m_owner.List.CopySelectedtoClip();
+					m_owner.List.CopyToClipboard();
 					m_owner.List.DeleteSelected();
 					m_owner.OnSelectionDeleted(System.EventArgs.Empty);
 					UpdateCommandStates();
@@ -377,7 +377,7 @@ namespace DravoTec.NetIEClient.Annotation
 					// clipboard both disables the command and blocks the paste.
 					if (!CanPaste())
 						return;
-					m_owner.List.PasteFromClip();
+					m_owner.List.PasteFromClipboard();
 					m_owner.OnSelectionChanged(System.EventArgs.Empty);
 					UpdateCommandStates();
 					return;
@@ -407,25 +407,25 @@ namespace DravoTec.NetIEClient.Annotation
 					// Draw(false) then paints the result, so the old outline does not stay on
 					// screen.
 					m_owner.List.Draw(true);
-					m_owner.List.Selection.FlipBounds(false, -1);
+					m_owner.List.Selection.SetFlag(false, -1);
 					m_owner.List.Draw(false);
 					return;
 				//--------------------------------
 				case AnnCommandID.FlipHorizontal:
 					m_owner.List.Draw(true);
-					m_owner.List.Selection.FlipBounds(true, -1);
+					m_owner.List.Selection.SetFlag(true, -1);
 					m_owner.List.Draw(false);
 					return;
 				//--------------------------------
 				case AnnCommandID.RotateRight:
 					m_owner.List.Draw(true);
-					m_owner.List.Selection.RotateBounds(true, Point.Empty);
+					m_owner.List.Selection.SetSelectedAt(true, Point.Empty);
 					m_owner.List.Draw(false);
 					return;
 				//--------------------------------
 				case AnnCommandID.RotateLeft:
 					m_owner.List.Draw(true);
-					m_owner.List.Selection.RotateBounds(false, Point.Empty);
+					m_owner.List.Selection.SetSelectedAt(false, Point.Empty);
 					m_owner.List.Draw(false);
 					return;
 				//--------------------------------
@@ -593,7 +593,7 @@ namespace DravoTec.NetIEClient.Annotation
 			int command;
 
 			// current drawing tool
-			int index = ((IList)bgTypeValues).IndexOf(m_owner.List.NewObjectType);
+			int index = ((IList)bgTypeValues).IndexOf(m_owner.NewObjectType);
 			if (index >= 0)
 				m_commands[(int)AnnCommandID.FirstCommand + index].Checked = true;
 
@@ -659,8 +659,8 @@ namespace DravoTec.NetIEClient.Annotation
 				}
 				else
 				{
-					c = m_owner.List.FillColor;
-					w = m_owner.List.BorderColor;
+					c = m_owner.DefaultFillColor;
+					w = m_owner.DefaultBorderColor;
 				}
 
 				if (m_container != null)

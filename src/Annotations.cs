@@ -332,7 +332,7 @@ namespace DravoTec.NetIEClient.Annotation
 		public AnnotationObject HitTest(int x, int y)
 		{
 			HitFlag hf = HitFlag.NoHit;
-			return List.HitTest2(new Point(x, y), ref hf);
+			return List.HitTest(new Point(x, y), ref hf);
 		}
 
 		#endregion

@@ -250,13 +250,14 @@ namespace DravoTec.NetIEClient.Annotation {
 			foreach (AnnotationObject af in selection) {
 				ac = af.Rectangle;
 				// Each member keeps its relative place: old offset times new size over old size,
-				// plus the new origin. A zero old width or height divides by zero.
+				// plus the new origin. A zero old width or height divides by zero. The right and
+				// bottom edges are scaled before the left and top change.
+				int right = aa.Width * (ac.Right - aoo.X) / as1.Width + ab.X;
+				int bottom = aa.Height * (ac.Bottom - aoo.Y) / as1.Height + ab.Y;
 				ac.X = aa.Width * (ac.Left - aoo.X) / as1.Width + ab.X;
-				// Width and Height here receive absolute right and bottom coordinates, not
-				// extents.
-				ac.Width = aa.Width * (ac.Right - aoo.X) / as1.Width + ab.X;
+				ac.Width = right - ac.X;
 				ac.Y = aa.Height * (ac.Top - aoo.Y) / as1.Height + ab.Y;
-				ac.Height = aa.Height * (ac.Bottom - aoo.Y) / as1.Height + ab.Y;
+				ac.Height = bottom - ac.Y;
 				af.SetBounds(ac, A_1);
 			}
 		}

@@ -37,11 +37,11 @@ namespace DravoTec.NetIEClient
 		internal int groupIndex;
 		internal string dropDown;
 		bool isChecked;
+		bool enabled = true;
 
 		public Command(int id)
 		{
 			Id = id;
-			Enabled = true;
 			SubCommands = new SubCommandCollection();
 		}
 
@@ -49,10 +49,21 @@ namespace DravoTec.NetIEClient
 		public string Text { get; set; }
 		public CommandStyles Style { get; set; }
 		public int ImageIndex { get; set; }
-		public bool Enabled { get; set; }
+
+		/// <summary>The bars and menus showing the command follow a change at once.</summary>
+		public bool Enabled
+		{
+			get { return enabled; }
+			set
+			{
+				enabled = value;
+				if (owner != null)
+					owner.OnCommandChange(this, Id, 0, 0, 0);
+			}
+		}
 		public SubCommandCollection SubCommands { get; private set; }
 
-		/// <summary>Checking a command of a group unchecks the others.</summary>
+		/// <summary>Checking a command of a group unchecks the others; the bars follow at once.</summary>
 		public bool Checked
 		{
 			get { return isChecked; }
@@ -63,6 +74,8 @@ namespace DravoTec.NetIEClient
 						if (cmd.groupBase == groupBase)
 							cmd.isChecked = false;
 				isChecked = value;
+				if (owner != null)
+					owner.OnCommandChange(this, Id, 0, 0, 0);
 			}
 		}
 	}

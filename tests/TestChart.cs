@@ -64,6 +64,11 @@ namespace Tests
 			item.PerformClick();
 		}
 
+		public static object[] Items(System.Collections.IEnumerable list)
+		{
+			return new System.Collections.ArrayList((System.Collections.ICollection)list).ToArray();
+		}
+
 		public static ToolStripItem FindItem(ToolStripItemCollection items, int id)
 		{
 			foreach (ToolStripItem item in items)

@@ -184,24 +184,24 @@ namespace DravoTec.NetIEClient.Annotation
 		internal override void FlipBounds (bool leftRight, int where)
 		{
 			base.FlipBounds (leftRight, where);
+			// center holds twice the mirror line, as where does when a group passes it; with no
+			// line given the polygon is mirrored about the middle of its own rectangle.
 			Point center = Point.Empty;
 			if (where >= 0)
 				center.X = center.Y = where;
 			else
 			{
 				Rectangle r = ObjectRect;
-				// With no flip line given, the mirror uses half the width and height, measured
-				// from zero rather than from the rectangle's Left/Top.
-				center.X = r.Width / 2;
-				center.Y = r.Height / 2;
+				center.X = r.Left + r.Right;
+				center.Y = r.Top + r.Bottom;
 			}
 			for (int ii = 0; ii < this.numVertex; ++ii)
 			{
 				// When leftRight is false, X is mirrored; when it is true, Y is mirrored.
 				if (!leftRight)
-					this.vertices [ii].X = center.X - (this.vertices [ii].X - center.X);
+					this.vertices [ii].X = center.X - this.vertices [ii].X;
 				else
-					this.vertices [ii].Y = center.Y - (this.vertices [ii].Y - center.Y);
+					this.vertices [ii].Y = center.Y - this.vertices [ii].Y;
 			}
 		}
 

@@ -293,6 +293,8 @@ namespace DravoTec.NetIEClient.Annotation
 						if (fd.ShowDialog() == System.Windows.Forms.DialogResult.OK)
 						//----------------------
 						{
+							// The text is sized to the new font, so the old area is repainted too.
+							an.Refresh();
 							an.Font  = fd.Font;
 							an.TextColor = fd.Color;
 							an.Refresh();

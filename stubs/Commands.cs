@@ -295,6 +295,7 @@ namespace DravoTec.NetIEClient
 				this.command = command;
 				this.item = item;
 				this.sender = sender;
+				Tag = command;
 				Enabled = command.Enabled;
 				if (item >= 0)
 				{

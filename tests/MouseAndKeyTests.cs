@@ -111,6 +111,7 @@ namespace Tests
 				Assert.Equal(Color.Black.ToArgb(), t.Paint().GetPixel(160, 140).ToArgb());
 				t.Chart.MoveTo(new Point(280, 120));
 				t.Annotations.TrySelectAt(280, 120, Keys.Shift);
+				t.Chart.Up(new Point(280, 120));
 				Assert.Equal(new object[] { a, b }, TestChart.Items(t.List.Selection));
 
 				// The body drag moves both; the outline follows before the release commits it.

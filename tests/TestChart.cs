@@ -58,10 +58,30 @@ namespace Tests
 		}
 
 		/// <summary>Picks a command as the user would on the toolbar or menu, by its id.</summary>
-		public void Pick(AnnCommandID id)
+		public void Pick(AnnCommandID id, int n = -1)
 		{
 			ToolStripItem item = FindItem(Annotations.ToolBar.Items, (int)id);
-			item.PerformClick();
+			if (n >= 0)
+				((ToolStripDropDownItem)item).DropDownItems[n].PerformClick();
+			else
+				item.PerformClick();
+		}
+
+		/// <summary>Right-clicks p and picks a command of the context menu, or item n of its drop-down.</summary>
+		public ToolStripMenuItem PickFromMenu(Point p, AnnCommandID id, int n = -1)
+		{
+			ToolStripMenuItem item = (ToolStripMenuItem)OpenMenu(p, id);
+			if (n >= 0)
+				item.DropDownItems[n].PerformClick();
+			else
+				item.PerformClick();
+			return item;
+		}
+
+		public ToolStripItem OpenMenu(Point p, AnnCommandID id)
+		{
+			Click(p, MouseButtons.Right);
+			return FindItem(Annotations.Commands.ShownMenu.Items, (int)id);
 		}
 
 		public static object[] Items(System.Collections.IEnumerable list)

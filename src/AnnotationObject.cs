@@ -839,11 +839,9 @@ namespace DravoTec.NetIEClient.Annotation {
         }
         return retVal;
       }
-      // Attached annotations take their position from the stored logical values, not from scaling.
-      this.ObjectRect=this.ComputeAttachedRect(this.ObjectRect);
-      // Point-attached annotations keep their centre and scale both width and height by
-      // oldPos.X/newPos.X; for example, width 100 going from 400 to 800 gives 50. Elastic
-      // annotations already get their size from both corners.
+      // Point-attached annotations scale both width and height by oldPos.X/newPos.X; for example,
+      // width 100 with oldPos.X 800 and newPos.X 400 gives 200. Elastic annotations get their size
+      // from both corners.
       if(retVal && AttachedMode!=AttachMode.Elastic) {
         int width=this.ObjectRect.Width*oldPos.X/newPos.X;
         int height=this.ObjectRect.Height*oldPos.X/newPos.X;
@@ -854,6 +852,9 @@ namespace DravoTec.NetIEClient.Annotation {
         this.ObjectRect.Y=center_y-height/2;
         this.ObjectRect.Height=height;
       }
+      // Attached annotations take their position from the stored logical values, not from scaling;
+      // placing them after the scaling keeps a point annotation's aligned point on its value.
+      this.ObjectRect=this.ComputeAttachedRect(this.ObjectRect);
       this.CommitBounds(false);
       return retVal;
     }

@@ -922,6 +922,7 @@ namespace DravoTec.NetIEClient.Annotation {
       AnchorStyle=(AnchorStyles)pers.Serialize("Anchor",AnchorStyle,AnchorStyles.Top|AnchorStyles.Left);
       AttachHorizontalAlign=(StringAlignment)pers.Serialize("AttachHorizontal",AttachHorizontalAlign,StringAlignment.Center);
       AttachVerticalAlign=(StringAlignment)pers.Serialize("AttachVertical",AttachVerticalAlign,StringAlignment.Center);
+      pers.Serialize("Pattern",ref PatternStyle,-1);
       if(!saving) {
         RefreshBounds();
       }

@@ -28,6 +28,7 @@ namespace DravoTec.NetIEClient
 		readonly CommandCollection commands = new CommandCollection();
 		readonly ExtensionCollection extensions;
 		readonly ToolTip linkTip = new ToolTip();
+		string shownLink;
 
 		public Chart()
 		{
@@ -95,10 +96,14 @@ namespace DravoTec.NetIEClient
 		/// <summary>Hovering shows the target in a tooltip; clicking opens it, which here prints it.</summary>
 		public void NavigateToHyperlink(Link link, bool hover)
 		{
-			if (hover)
-				linkTip.SetToolTip(this, link.Url);
-			else
+			if (!hover)
 				Console.WriteLine("Navigate to " + link.Url);
+			else if (shownLink != link.Url)
+			{
+				shownLink = link.Url;
+				Point p = PointToClient(MousePosition);
+				linkTip.Show(link.Url, this, p.X + 12, p.Y + 16);
+			}
 		}
 
 		/// <summary>Writes every extension that can be saved.</summary>
@@ -203,7 +208,9 @@ namespace DravoTec.NetIEClient
 			if (Dispatch<IMouseX>(x => x.MouseMove(e)))
 				return;
 			Cursor = Cursors.Default;
-			linkTip.SetToolTip(this, null);
+			if (shownLink != null)
+				linkTip.Hide(this);
+			shownLink = null;
 		}
 
 		protected override bool IsInputKey(Keys keyData)

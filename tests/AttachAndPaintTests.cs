@@ -47,14 +47,6 @@ namespace Tests
 			return n;
 		}
 
-		static T Add<T>(TestChart t, T annObj, Rectangle bounds, Color fill) where T : AnnotationObject
-		{
-			annObj.ObjectBounds = bounds;
-			annObj.Color = fill;
-			t.List.Add(annObj);
-			return annObj;
-		}
-
 		static void AssertColor(Color expected, Bitmap bmp, int x, int y)
 		{
 			Color actual = bmp.GetPixel(x, y);
@@ -66,15 +58,15 @@ namespace Tests
 		{
 			using (TestChart t = new TestChart())
 			{
-				Add(t, new AnnotationRectangle(), new Rectangle(60, 60, 60, 40), Color.Red);
-				Add(t, new AnnotationCircle(), new Rectangle(140, 60, 60, 60), Color.Blue);
+				t.Add(new AnnotationRectangle(), new Rectangle(60, 60, 60, 40), Color.Red);
+				t.Add(new AnnotationCircle(), new Rectangle(140, 60, 60, 60), Color.Blue);
 				// The arc's pie has its centre at the end's x and the start's y, whatever the direction.
-				Add(t, new AnnotationArc(), new Rectangle(220, 60, 40, 40), Color.Lime);
-				Add(t, new AnnotationArc(), new Rectangle(320, 60, -40, 40), Color.Lime);
-				Add(t, new AnnotationArc(), new Rectangle(380, 100, -40, -40), Color.Lime);
-				Add(t, new AnnotationArc(), new Rectangle(400, 100, 40, -40), Color.Lime);
-				Add(t, new AnnotationArrow(), new Rectangle(60, 150, 100, 0), Color.Transparent);
-				AnnotationPolygon closed = Add(t, new AnnotationPolygon(new Point[] { new Point(200, 150), new Point(260, 150), new Point(230, 200) }), Rectangle.Empty, Color.Orange);
+				t.Add(new AnnotationArc(), new Rectangle(220, 60, 40, 40), Color.Lime);
+				t.Add(new AnnotationArc(), new Rectangle(320, 60, -40, 40), Color.Lime);
+				t.Add(new AnnotationArc(), new Rectangle(380, 100, -40, -40), Color.Lime);
+				t.Add(new AnnotationArc(), new Rectangle(400, 100, 40, -40), Color.Lime);
+				t.Add(new AnnotationArrow(), new Rectangle(60, 150, 100, 0), Color.Transparent);
+				AnnotationPolygon closed = t.Add(new AnnotationPolygon(new Point[] { new Point(200, 150), new Point(260, 150), new Point(230, 200) }), Rectangle.FromLTRB(200, 150, 260, 200), Color.Orange);
 				AnnotationPolygon open = new AnnotationPolygon(new Point[] { new Point(280, 150), new Point(340, 150), new Point(310, 200) });
 				open.Closed = false;
 				open.Color = Color.Orange;
@@ -84,14 +76,14 @@ namespace Tests
 				AnnotationPath path = new AnnotationPath(ellipse);
 				path.Color = Color.Purple;
 				t.List.Add(path);
-				AnnotationObject[] members = { Add(t, new AnnotationRectangle(), new Rectangle(420, 150, 20, 20), Color.Brown), Add(t, new AnnotationRectangle(), new Rectangle(460, 150, 20, 20), Color.Brown) };
+				AnnotationObject[] members = { t.Add(new AnnotationRectangle(), new Rectangle(420, 150, 20, 20), Color.Brown), t.Add(new AnnotationRectangle(), new Rectangle(460, 150, 20, 20), Color.Brown) };
 				t.List.Remove(members[0]);
 				t.List.Remove(members[1]);
 				t.List.Add(new AnnotationGroup(members));
 				// One rectangle over the gridline x = 107 before the chart, one after; one hidden.
-				Add(t, new AnnotationRectangle(), new Rectangle(90, 230, 30, 30), Color.Gray).PaintBefore = true;
-				Add(t, new AnnotationRectangle(), new Rectangle(90, 280, 30, 30), Color.Red);
-				Add(t, new AnnotationRectangle(), new Rectangle(140, 230, 30, 30), Color.Pink).Visible = false;
+				t.Add(new AnnotationRectangle(), new Rectangle(90, 230, 30, 30), Color.Gray).PaintBefore = true;
+				t.Add(new AnnotationRectangle(), new Rectangle(90, 280, 30, 30), Color.Red);
+				t.Add(new AnnotationRectangle(), new Rectangle(140, 230, 30, 30), Color.Pink).Visible = false;
 
 				Bitmap bmp = t.Paint();
 				AssertColor(Color.Red, bmp, 90, 80);

@@ -11,14 +11,6 @@ namespace Tests
 	/// </summary>
 	public class AttachTests
 	{
-		static AnnotationRectangle Add(TestChart t, Rectangle bounds)
-		{
-			AnnotationRectangle rect = new AnnotationRectangle();
-			rect.ObjectBounds = bounds;
-			t.List.Add(rect);
-			return rect;
-		}
-
 		static void Resize(TestChart t, Size size)
 		{
 			t.Form.ClientSize = size;
@@ -32,19 +24,19 @@ namespace Tests
 			using (TestChart t = new TestChart())
 			{
 				t.Paint();
-				AnnotationRectangle near = Add(t, new Rectangle(0, 0, 40, 20));
+				AnnotationRectangle near = t.Add(new AnnotationRectangle(), new Rectangle(0, 0, 40, 20), Color.Transparent);
 				near.Attach(StringAlignment.Near, 20, StringAlignment.Near, 80);
 				near.Refresh();
 				Assert.Equal(new Rectangle(164, 122, 40, 20), near.ObjectBounds);
-				AnnotationRectangle far = Add(t, new Rectangle(0, 0, 40, 20));
+				AnnotationRectangle far = t.Add(new AnnotationRectangle(), new Rectangle(0, 0, 40, 20), Color.Transparent);
 				far.Attach(StringAlignment.Far, 20, StringAlignment.Far, 80);
 				far.Refresh();
 				Assert.Equal(new Rectangle(124, 102, 40, 20), far.ObjectBounds);
-				AnnotationRectangle elastic = Add(t, new Rectangle(0, 0, 10, 10));
+				AnnotationRectangle elastic = t.Add(new AnnotationRectangle(), new Rectangle(0, 0, 10, 10), Color.Transparent);
 				elastic.Attach(10, 90, 30, 70);
 				elastic.Refresh();
 				Assert.Equal(Rectangle.FromLTRB(107, 81, 221, 163), elastic.ObjectBounds);
-				AnnotationRectangle loose = Add(t, new Rectangle(100, 300, 50, 40));
+				AnnotationRectangle loose = t.Add(new AnnotationRectangle(), new Rectangle(100, 300, 50, 40), Color.Transparent);
 				AnnotationPolygon polygon = new AnnotationPolygon(new[] { new Point(300, 300), new Point(400, 300), new Point(350, 400) });
 				t.List.Add(polygon);
 

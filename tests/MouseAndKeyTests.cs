@@ -11,15 +11,6 @@ namespace Tests
 	{
 		static readonly Point From = new Point(100, 100), To = new Point(200, 160);
 
-		static AnnotationRectangle AddRectangle(TestChart t, Rectangle bounds)
-		{
-			AnnotationRectangle rect = new AnnotationRectangle();
-			rect.ObjectBounds = bounds;
-			rect.Color = Color.Red;
-			t.List.Add(rect);
-			return rect;
-		}
-
 		[Fact]
 		public void EachToolDrawsOneObjectOfItsTypeOverTheDrag()
 		{
@@ -95,8 +86,8 @@ namespace Tests
 		{
 			using (TestChart t = new TestChart())
 			{
-				AnnotationRectangle a = AddRectangle(t, new Rectangle(100, 100, 60, 40));
-				AnnotationRectangle b = AddRectangle(t, new Rectangle(250, 100, 60, 40));
+				AnnotationRectangle a = t.Add(new AnnotationRectangle(), new Rectangle(100, 100, 60, 40), Color.Red);
+				AnnotationRectangle b = t.Add(new AnnotationRectangle(), new Rectangle(250, 100, 60, 40), Color.Red);
 				int selectionChanges = 0, downs = 0, ups = 0, moves = 0;
 				t.Annotations.SelectionChanged += (s, e) => ++selectionChanges;
 				t.Annotations.MouseDown += (s, e) => ++downs;
@@ -143,8 +134,8 @@ namespace Tests
 		{
 			using (TestChart t = new TestChart())
 			{
-				AnnotationRectangle a = AddRectangle(t, new Rectangle(100, 100, 60, 40));
-				AddRectangle(t, new Rectangle(250, 100, 60, 40));
+				AnnotationRectangle a = t.Add(new AnnotationRectangle(), new Rectangle(100, 100, 60, 40), Color.Red);
+				t.Add(new AnnotationRectangle(), new Rectangle(250, 100, 60, 40), Color.Red);
 				int deleted = 0;
 				t.Annotations.SelectionDeleted += (s, e) => ++deleted;
 				t.Chart.Key(Keys.Delete);
@@ -164,7 +155,7 @@ namespace Tests
 		{
 			using (TestChart t = new TestChart())
 			{
-				AnnotationRectangle a = AddRectangle(t, new Rectangle(100, 100, 60, 40));
+				AnnotationRectangle a = t.Add(new AnnotationRectangle(), new Rectangle(100, 100, 60, 40), Color.Red);
 				Assert.Equal(HitFlag.NoHit, a.HitTest(new Point(100, 100)));
 				t.Click(new Point(130, 120));
 				Assert.Equal(HitFlag.FocusObject | HitFlag.SizeUp | HitFlag.SizeLeft | (HitFlag)4, a.HitTest(new Point(100, 100)));
@@ -197,7 +188,7 @@ namespace Tests
 		{
 			using (TestChart t = new TestChart())
 			{
-				AnnotationRectangle a = AddRectangle(t, new Rectangle(100, 100, 60, 40));
+				AnnotationRectangle a = t.Add(new AnnotationRectangle(), new Rectangle(100, 100, 60, 40), Color.Red);
 				t.Click(new Point(130, 120));
 				t.Chart.Down(new Point(130, 120));
 				t.Chart.MoveTo(new Point(180, 170));
@@ -225,8 +216,8 @@ namespace Tests
 		{
 			using (TestChart t = new TestChart())
 			{
-				AnnotationRectangle a = AddRectangle(t, new Rectangle(100, 100, 50, 50));
-				AnnotationRectangle b = AddRectangle(t, new Rectangle(200, 100, 50, 50));
+				AnnotationRectangle a = t.Add(new AnnotationRectangle(), new Rectangle(100, 100, 50, 50), Color.Red);
+				AnnotationRectangle b = t.Add(new AnnotationRectangle(), new Rectangle(200, 100, 50, 50), Color.Red);
 				t.List.UpdateSelection(a, false, false);
 				t.List.UpdateSelection(b, true, false);
 				t.List.GroupSelected();

@@ -10,14 +10,6 @@ namespace Tests
 {
 	public class PersistenceTests
 	{
-		static T Add<T>(TestChart t, T annObj, Rectangle bounds, Color fill) where T : AnnotationObject
-		{
-			t.List.Add(annObj);
-			annObj.ObjectBounds = bounds;
-			annObj.Color = fill;
-			return annObj;
-		}
-
 		static MemoryStream Save(TestChart t, FileContents contents, ObjFlags flags)
 		{
 			MemoryStream stream = new MemoryStream();
@@ -33,35 +25,35 @@ namespace Tests
 			Bitmap painted;
 			using (TestChart t = new TestChart())
 			{
-				AnnotationRectangle rect = Add(t, new AnnotationRectangle(), new Rectangle(60, 60, 60, 40), Color.Red);
+				AnnotationRectangle rect = t.Add(new AnnotationRectangle(), new Rectangle(60, 60, 60, 40), Color.Red);
 				rect.Border.Width = 3;
 				rect.Border.Style = DashStyle.Dash;
 				rect.Pattern = HatchStyle.Cross;
 				rect.Link.Url = "http://localhost/rect";
-				Add(t, new AnnotationCircle(), new Rectangle(140, 60, 60, 60), Color.Blue).Attach(StringAlignment.Far, 30, StringAlignment.Near, 90);
-				Add(t, new AnnotationArc(), new Rectangle(260, 60, -40, 40), Color.Lime).Attach(40, 90, 50, 80);
-				AnnotationArrow arrow = Add(t, new AnnotationArrow(), new Rectangle(60, 150, 100, 30), Color.Transparent);
+				t.Add(new AnnotationCircle(), new Rectangle(140, 60, 60, 60), Color.Blue).Attach(StringAlignment.Far, 30, StringAlignment.Near, 90);
+				t.Add(new AnnotationArc(), new Rectangle(260, 60, -40, 40), Color.Lime).Attach(40, 90, 50, 80);
+				AnnotationArrow arrow = t.Add(new AnnotationArrow(), new Rectangle(60, 150, 100, 30), Color.Transparent);
 				arrow.StartCap = new AdjustableArrowCap(7, 4, false);
-				AnnotationText text = Add(t, new AnnotationText(), new Rectangle(200, 150, 100, 40), Color.White);
+				AnnotationText text = t.Add(new AnnotationText(), new Rectangle(200, 150, 100, 40), Color.White);
 				text.Text = "Saved text";
 				text.Font = new Font(FontFamily.GenericSerif, 12, FontStyle.Italic);
 				text.TextColor = Color.Navy;
 				text.Orientation = 2;
-				AnnotationBalloon balloon = Add(t, new AnnotationBalloon(), new Rectangle(320, 150, 120, 60), Color.Yellow);
+				AnnotationBalloon balloon = t.Add(new AnnotationBalloon(), new Rectangle(320, 150, 120, 60), Color.Yellow);
 				balloon.TailCorner = BalloonTailCorner.BottomLeft;
 				balloon.Shadow = 5;
 				Bitmap image = new Bitmap(12, 8);
 				using (Graphics g = Graphics.FromImage(image))
 					g.FillRectangle(Brushes.Magenta, 0, 0, 6, 8);
-				AnnotationPicture picture = Add(t, new AnnotationPicture(image), new Rectangle(60, 250, 30, 20), Color.White);
+				AnnotationPicture picture = t.Add(new AnnotationPicture(image), new Rectangle(60, 250, 30, 20), Color.White);
 				picture.Mode = AnnImageMode.Tile;
 				AnnotationPolygon polygon = new AnnotationPolygon(new[] { new Point(200, 250), new Point(260, 250), new Point(230, 300) });
 				polygon.Closed = false;
-				Add(t, polygon, polygon.ObjectBounds, Color.Orange);
+				t.Add(polygon, polygon.ObjectBounds, Color.Orange);
 				GraphicsPath ellipse = new GraphicsPath();
 				ellipse.AddEllipse(300, 250, 40, 30);
-				Add(t, new AnnotationPath(ellipse), new Rectangle(300, 250, 40, 30), Color.Purple);
-				AnnotationObject[] members = { Add(t, new AnnotationRectangle(), new Rectangle(400, 250, 20, 20), Color.Brown), Add(t, new AnnotationCircle(), new Rectangle(440, 250, 20, 20), Color.Brown) };
+				t.Add(new AnnotationPath(ellipse), new Rectangle(300, 250, 40, 30), Color.Purple);
+				AnnotationObject[] members = { t.Add(new AnnotationRectangle(), new Rectangle(400, 250, 20, 20), Color.Brown), t.Add(new AnnotationCircle(), new Rectangle(440, 250, 20, 20), Color.Brown) };
 				t.List.Remove(members[0]);
 				t.List.Remove(members[1]);
 				t.List.Add(new AnnotationGroup(members));
@@ -120,13 +112,13 @@ namespace Tests
 			MemoryStream stream;
 			using (TestChart t = new TestChart())
 			{
-				Add(t, new AnnotationRectangle(), new Rectangle(60, 60, 60, 40), Color.Red);
+				t.Add(new AnnotationRectangle(), new Rectangle(60, 60, 60, 40), Color.Red);
 				t.Annotations.DefaultFillColor = Color.Cyan;
 				stream = Save(t, 0, ObjFlags.None);
 			}
 			using (TestChart t = new TestChart(false))
 			{
-				AnnotationCircle kept = Add(t, new AnnotationCircle(), new Rectangle(10, 10, 20, 20), Color.Blue);
+				AnnotationCircle kept = t.Add(new AnnotationCircle(), new Rectangle(10, 10, 20, 20), Color.Blue);
 				t.Chart.Load(stream);
 				Assert.Same(kept, Assert.Single(TestChart.Items(t.List)));
 				Assert.Equal(Color.Cyan, t.Annotations.DefaultFillColor);
@@ -139,7 +131,7 @@ namespace Tests
 		{
 			using (TestChart t = new TestChart())
 			{
-				Add(t, new AnnotationRectangle(), new Rectangle(60, 60, 60, 40), Color.Red);
+				t.Add(new AnnotationRectangle(), new Rectangle(60, 60, 60, 40), Color.Red);
 				MemoryStream with = new MemoryStream(), without = new MemoryStream();
 				foreach (MemoryStream stream in new[] { with, without })
 				{

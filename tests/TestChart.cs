@@ -33,6 +33,14 @@ namespace Tests
 
 		public AnnotationList List { get { return Annotations.List; } }
 
+		public T Add<T>(T annObj, Rectangle bounds, Color fill) where T : AnnotationObject
+		{
+			List.Add(annObj);
+			annObj.ObjectBounds = bounds;
+			annObj.Color = fill;
+			return annObj;
+		}
+
 		public Bitmap Paint()
 		{
 			Bitmap bmp = new Bitmap(Chart.Width, Chart.Height);

@@ -170,10 +170,8 @@ namespace DravoTec.NetIEClient.Annotation
 			if (this.selection.Count == 0)
 				return false;
 			foreach (AnnotationObject annObj in this.SelectedInOrder())
-			{
-				annObj.Invalidate();
 				this.Remove(annObj);
-			}
+			// Deselecting repaints each object's area, handles included.
 			this.ClearActiveObject();
 			return true;
 		}

@@ -33,8 +33,8 @@ namespace DravoTec.NetIEClient.Annotation
 		{
 			get
 			{
-				// Throws when no start cap is set, because the field is then null.
-				return this.startCap.arrowCap;
+				// With no start cap set there is none to return.
+				return this.startCap == null ? null : this.startCap.arrowCap;
 			}
 			set
 			{
@@ -56,7 +56,7 @@ namespace DravoTec.NetIEClient.Annotation
 		{
 			get
 			{
-				return this.endCap.arrowCap;
+				return this.endCap == null ? null : this.endCap.arrowCap;
 			}
 			set
 			{

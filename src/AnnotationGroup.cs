@@ -74,15 +74,17 @@ namespace DravoTec.NetIEClient.Annotation {
 			selection.Add(A_0);
 			Rectangle aa = A_0.Bounds;
 			Rectangle ab = ObjectRect;
+			// A left or top edge that moves out takes the extent with it, so the right and bottom
+			// edges stay where they were.
 			if (aa.X < ab.X) {
+				ab.Width += ab.X - aa.Left;
 				ab.X = aa.Left;
 			}
 			if (aa.Y < ab.Y) {
+				ab.Height += ab.Y - aa.Top;
 				ab.Y = aa.Top;
 			}
 			if (aa.Right > ab.Right) {
-				// Width is taken from the possibly moved left edge, so the original right edge may
-				// need recomputing.
 				ab.Width = aa.Right - ab.Left;
 			}
 			if (aa.Bottom > ab.Bottom) {
@@ -242,6 +244,10 @@ namespace DravoTec.NetIEClient.Annotation {
 			// The old position and size must be captured before the base call replaces them.
 			Point aoo = base.Position;
 			Size as1 = base.Size;
+			// Members that span no width or height (such as grouped horizontal lines) have no
+			// extent to scale; taking it as 1 keeps them on the group's new edge.
+			as1.Width = Math.Max(as1.Width, 1);
+			as1.Height = Math.Max(as1.Height, 1);
 			base.SetBounds(A_0, A_1);
 			aa.Width = A_0.Right - A_0.Left;
 			aa.Height = A_0.Bottom - A_0.Top;
@@ -250,8 +256,8 @@ namespace DravoTec.NetIEClient.Annotation {
 			foreach (AnnotationObject af in selection) {
 				ac = af.Rectangle;
 				// Each member keeps its relative place: old offset times new size over old size,
-				// plus the new origin. A zero old width or height divides by zero. The right and
-				// bottom edges are scaled before the left and top change.
+				// plus the new origin. The right and bottom edges are scaled before the left and top
+				// change.
 				int right = aa.Width * (ac.Right - aoo.X) / as1.Width + ab.X;
 				int bottom = aa.Height * (ac.Bottom - aoo.Y) / as1.Height + ab.Y;
 				ac.X = aa.Width * (ac.Left - aoo.X) / as1.Width + ab.X;

@@ -910,7 +910,7 @@ namespace DravoTec.NetIEClient.Annotation {
         if(!saving) {
           AttachValues=new double[0];
         }
-        AttachValues=(double[])pers.Serialize("LogicalPosition",AttachValues,null,ObjFlags.NoPersist);
+        AttachValues=(double[])pers.Serialize("LogicalPosition",AttachValues,null,ObjFlags.None);
       } else AttachValues=null;
       pers.Serialize("BackColor",ref FillColor);
       BorderLine=(Line)pers.Serialize("Border",BorderLine,null,ObjFlags.None);

@@ -49,9 +49,13 @@ namespace DravoTec.NetIEClient.Annotation
 		protected override void IntPaint(IGraphicsEx gx, bool hitTest, Rectangle r)
 		{
 			Rectangle b = ObjectRect;
-			// A zero-width or zero-height original makes the scale infinite or NaN. Only an
-			// exactly zero scale is skipped.
+			// A zero-width or zero-height original, such as a straight line, has nothing to scale
+			// on that axis and keeps a scale of 1. Only an exactly zero scale is skipped.
 			float xScale = (float)b.Width / (float)originalBounds.Width, yScale = (float)b.Height / (float)originalBounds.Height;
+			if (originalBounds.Width == 0)
+				xScale = 1;
+			if (originalBounds.Height == 0)
+				yScale = 1;
 			if (xScale == 0 || yScale == 0)
 				return;
 			Matrix saved = gx.Transform;

@@ -182,8 +182,9 @@ namespace DravoTec.NetIEClient.Annotation
 			set
 			{
 				// Setting a new picture disposes the old image and closes its stream. A caller
-				// must not go on using the old Image.
-				this.ReleasePicture();
+				// must not go on using the old Image. Setting the same image again keeps it.
+				if (value != image)
+					this.ReleasePicture();
 				image = value;
 				
 				// When the value is null, the old width and height stay as they were.

@@ -178,7 +178,7 @@ namespace DravoTec.NetIEClient.Annotation
 				this.vertices [ii].X = delta.X + (save ? -(p.Y - delta.Y) : p.Y - delta.Y);
 				this.vertices [ii].Y = delta.Y - (save ? -(p.X - delta.X) : p.X - delta.X);
 			}
-			RefreshBounds();
+			RecalcBounds();
 		}
 
 		internal override void FlipBounds (bool leftRight, int where)
@@ -356,7 +356,9 @@ namespace DravoTec.NetIEClient.Annotation
 			int xMax;
 			int yMin;
 			int yMax;
-			// Needs at least one vertex; with an empty or null array, this index access throws.
+			// With no vertex there are no bounds to take, and the rectangle is left as it is.
+			if (this.numVertex == 0)
+				return;
 			xMin = xMax = this.vertices [0].X;
 			yMin = yMax = this.vertices [0].Y;
 			for (int ii = 1; ii < this.numVertex; ++ii)

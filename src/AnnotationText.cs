@@ -11,6 +11,7 @@ namespace DravoTec.NetIEClient.Annotation
         internal int rotationQuarter;
         internal Font activeFont;
         internal Font savedFont;
+        internal bool fontSaved;
         internal TextBox editor;
         internal string content = "Text";
         internal Color textColorValue = Color.Black;
@@ -218,14 +219,19 @@ namespace DravoTec.NetIEClient.Annotation
                 catch (SecurityException)
                 {
                 }
+                editor.Dispose();
                 this.editor = null;
-                try
+                // Without a container, as when the label is let go, there is no window to focus.
+                if (base.Container != null)
                 {
-                    control = (Control) base.Container.Window;
-                    control.Parent.Focus();
-                }
-                catch (SecurityException)
-                {
+                    try
+                    {
+                        control = (Control) base.Container.Window;
+                        control.Parent.Focus();
+                    }
+                    catch (SecurityException)
+                    {
+                    }
                 }
             }
             else
@@ -249,6 +255,7 @@ namespace DravoTec.NetIEClient.Annotation
                 }
                 else
                 {
+                    this.editor.WordWrap = false;
                     this.editor.ScrollBars = ScrollBars.Both;
                 }
                 // The bounds are set before the editor is parented, so it appears at the text area
@@ -278,6 +285,7 @@ namespace DravoTec.NetIEClient.Annotation
                 // The font from before the drag is kept so that RestoreBounds can put it back if
                 // the drag is cancelled.
                 this.savedFont = activeFont;
+                this.fontSaved = true;
                 // The point size is turned into pixels at 96 per inch and scaled by from.Y / to.Y;
                 // a 12 point font is 16 pixels, and a drag from 100 to 200 gives 8 pixels. It runs
                 // only when the drag moves downward and the base drag succeeded.
@@ -289,10 +297,12 @@ namespace DravoTec.NetIEClient.Annotation
         internal override void RestoreBounds()
         {
             base.RestoreBounds();
-            if (savedFont != null)
+            // The saved font may be null, for a label that used the container's default font.
+            if (fontSaved)
             {
                 activeFont = savedFont;
                 savedFont = null;
+                fontSaved = false;
             }
         }
 

@@ -326,9 +326,9 @@ namespace DravoTec.NetIEClient.Annotation
 				case AnnCommandID.Lock:
 				{
 					AnnotationFlags flags;
-					// Lock toggles: when it is already checked, only Color is kept, which clears
-					// Selected and makes the objects selectable again. When unchecked, Selected is
-					// set as well.
+					// Lock toggles: the host checks or unchecks it before the command runs, so a
+					// checked Lock keeps only Color, which clears Selected and pins the objects.
+					// When unchecked, Selected is set as well.
 					if (m_commands[(int)AnnCommandID.Lock].Checked)
 						flags = AnnotationFlags.Color;
 					else

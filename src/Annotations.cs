@@ -79,6 +79,7 @@ namespace DravoTec.NetIEClient.Annotation
 
 				m_cChart = null;
 			}
+			base.Dispose(disposing);
 		}
 		#endregion
 		#region IPersistable Members

@@ -65,7 +65,7 @@ namespace Tests
 				t.Add(new AnnotationArc(), new Rectangle(320, 60, -40, 40), Color.Lime);
 				t.Add(new AnnotationArc(), new Rectangle(380, 100, -40, -40), Color.Lime);
 				t.Add(new AnnotationArc(), new Rectangle(400, 100, 40, -40), Color.Lime);
-				t.Add(new AnnotationArrow(), new Rectangle(60, 150, 100, 0), Color.Transparent);
+				Assert.Null(t.Add(new AnnotationArrow(), new Rectangle(60, 150, 100, 0), Color.Transparent).StartCap);
 				AnnotationPolygon closed = t.Add(new AnnotationPolygon(new Point[] { new Point(200, 150), new Point(260, 150), new Point(230, 200) }), Rectangle.FromLTRB(200, 150, 260, 200), Color.Orange);
 				AnnotationPolygon open = new AnnotationPolygon(new Point[] { new Point(280, 150), new Point(340, 150), new Point(310, 200) });
 				open.Closed = false;
@@ -76,6 +76,9 @@ namespace Tests
 				AnnotationPath path = new AnnotationPath(ellipse);
 				path.Color = Color.Purple;
 				t.List.Add(path);
+				GraphicsPath line = new GraphicsPath();
+				line.AddLine(360, 215, 400, 215);
+				t.List.Add(new AnnotationPath(line));
 				AnnotationObject[] members = { t.Add(new AnnotationRectangle(), new Rectangle(420, 150, 20, 20), Color.Brown), t.Add(new AnnotationRectangle(), new Rectangle(460, 150, 20, 20), Color.Brown) };
 				t.List.Remove(members[0]);
 				t.List.Remove(members[1]);
@@ -106,6 +109,7 @@ namespace Tests
 				AssertColor(Color.White, bmp, 310, 165);
 				AssertColor(Color.Black, bmp, 300, 150);
 				AssertColor(Color.Purple, bmp, 380, 170);
+				AssertColor(Color.Black, bmp, 380, 215);
 				AssertColor(Color.Brown, bmp, 430, 160);
 				AssertColor(Color.Brown, bmp, 470, 160);
 				AssertColor(Color.White, bmp, 450, 160);
@@ -158,6 +162,7 @@ namespace Tests
 				AnnotationPicture original = new AnnotationPicture(image);
 				original.Border.Color = Color.Transparent;
 				original.ObjectBounds = new Rectangle(60, 250, 10, 10);
+				original.Picture = original.Picture;
 				t.List.Add(original);
 				AnnotationPicture flipped = new AnnotationPicture(image);
 				flipped.Border.Color = Color.Transparent;

@@ -127,6 +127,12 @@ namespace Tests
 				balloon.Rotate(false);
 				Assert.Equal(0, balloon.Orientation);
 				Assert.Equal(BalloonTailCorner.BottomRight, balloon.TailCorner);
+
+				AnnotationPolygon polygon = new AnnotationPolygon(new[] { new Point(100, 100), new Point(200, 100), new Point(120, 180) });
+				t.List.Add(polygon);
+				polygon.Rotate(true);
+				Assert.Equal(new[] { new Point(190, 90), new Point(190, 190), new Point(110, 110) }, polygon.Vertices);
+				Assert.Equal(new Rectangle(110, 90, 80, 100), polygon.ObjectBounds);
 			}
 		}
 

@@ -227,6 +227,21 @@ namespace Tests
 				Assert.Equal(new Rectangle(100, 100, 300, 100), group.ObjectBounds);
 				Assert.Equal(new Rectangle(100, 100, 100, 100), a.ObjectBounds);
 				Assert.Equal(new Rectangle(300, 100, 100, 100), b.ObjectBounds);
+				// A member added to the left widens the group and keeps its right edge.
+				AnnotationRectangle left = new AnnotationRectangle();
+				left.ObjectBounds = new Rectangle(50, 120, 20, 20);
+				group.AddAndExpandBounds(left);
+				Assert.Equal(new Rectangle(50, 100, 350, 100), group.ObjectBounds);
+
+				// Grouped horizontal lines have no height to scale by.
+				AnnotationRectangle c = t.Add(new AnnotationRectangle(), new Rectangle(100, 300, 100, 0), Color.Red);
+				AnnotationRectangle d = t.Add(new AnnotationRectangle(), new Rectangle(300, 300, 100, 0), Color.Red);
+				t.List.UpdateSelection(c, false, false);
+				t.List.UpdateSelection(d, true, false);
+				t.List.GroupSelected();
+				t.Drag(new Point(400, 300), new Point(500, 300));
+				Assert.Equal(new Rectangle(100, 300, 133, 0), c.ObjectBounds);
+				Assert.Equal(new Rectangle(366, 300, 134, 0), d.ObjectBounds);
 			}
 		}
 	}

@@ -43,6 +43,18 @@ namespace Tests
 				Editor(t).Text = "From code";
 				balloon.Active = false;
 				Assert.Equal("From code", balloon.Text);
+
+				// A cancelled font scaling gives the label back the default font.
+				balloon.ApplyDrag(new Point(100, 100), new Point(200, 200));
+				Assert.NotNull(balloon.Font);
+				balloon.RestoreBounds();
+				Assert.Null(balloon.Font);
+
+				// Letting the chart go closes an open editor.
+				balloon.Active = true;
+				t.Annotations.Chart = null;
+				Assert.False(balloon.Active);
+				Assert.Null(Editor(t));
 			}
 		}
 

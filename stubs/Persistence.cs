@@ -21,7 +21,6 @@ namespace DravoTec.NetIEClient.Internal
 	{
 		None = 0,
 		CreateInstance = 4,
-		NoPersist = 8,
 		RawData = 16,
 		CustomOnly = 32
 	}
@@ -193,13 +192,10 @@ namespace DravoTec.NetIEClient.Internal
 
 		/// <summary>
 		/// On load an object of the stored type is read into value when value has that type, and
-		/// into a new instance otherwise; null comes back as null. A NoPersist entry is neither
-		/// written nor read, and value comes back as it is.
+		/// into a new instance otherwise; null comes back as null.
 		/// </summary>
 		public object Serialize(string name, object value, string typeName, ObjFlags flags)
 		{
-			if ((flags & ObjFlags.NoPersist) != 0)
-				return value;
 			Name(name);
 			if (writer == null)
 				return Read(value);

@@ -11,8 +11,8 @@ namespace DravoTec.NetIEClient.Annotation {
 	[Serializable]
 	internal class StreamRewinder {
 		internal Stream stream;
-		public StreamRewinder(Stream A_0) {
-			this.stream = A_0;
+		public StreamRewinder(Stream stream) {
+			this.stream = stream;
 		}
 		public Stream RewindAndGet() {
 			// A null stream is handed back as null without seeking.
@@ -51,18 +51,18 @@ namespace DravoTec.NetIEClient.Annotation {
 		/// Every member is dragged even after one reports a change; the result is true if any
 		/// changed.
 		/// </summary>
-		internal override bool ApplyDrag(Point A_0, Point A_1) {
-			bool aa = base.ApplyDrag(A_0, A_1);
-			foreach (AnnotationObject ab in selection) {
-				aa |= ab.ApplyDrag(A_0, A_1);
+		internal override bool ApplyDrag(Point newSize, Point oldSize) {
+			bool changed = base.ApplyDrag(newSize, oldSize);
+			foreach (AnnotationObject member in selection) {
+				changed |= member.ApplyDrag(newSize, oldSize);
 			}
-			return aa;
+			return changed;
 		}
 
 		internal override void RestoreBounds() {
 			base.RestoreBounds();
-			foreach (AnnotationObject aa in selection) {
-				aa.RestoreBounds();
+			foreach (AnnotationObject member in selection) {
+				member.RestoreBounds();
 			}
 		}
 
@@ -70,30 +70,29 @@ namespace DravoTec.NetIEClient.Annotation {
 		/// Grows the group's rectangle to cover the new member without shrinking it, e.g. group
 		/// (0,0,10,10) plus member (5,5,10,10) gives (0,0,15,15).
 		/// </summary>
-		internal void AddAndExpandBounds(AnnotationObject A_0) {
-			selection.Add(A_0);
-			Rectangle aa = A_0.Bounds;
-			Rectangle ab = ObjectRect;
+		internal void AddAndExpandBounds(AnnotationObject member) {
+			selection.Add(member);
+			Rectangle added = member.Bounds;
+			Rectangle bounds = ObjectRect;
 			// A left or top edge that moves out takes the extent with it, so the right and bottom
 			// edges stay where they were.
-			if (aa.X < ab.X) {
-				ab.Width += ab.X - aa.Left;
-				ab.X = aa.Left;
+			if (added.X < bounds.X) {
+				bounds.Width += bounds.X - added.Left;
+				bounds.X = added.Left;
 			}
-			if (aa.Y < ab.Y) {
-				ab.Height += ab.Y - aa.Top;
-				ab.Y = aa.Top;
+			if (added.Y < bounds.Y) {
+				bounds.Height += bounds.Y - added.Top;
+				bounds.Y = added.Top;
 			}
-			if (aa.Right > ab.Right) {
-				ab.Width = aa.Right - ab.Left;
+			if (added.Right > bounds.Right) {
+				bounds.Width = added.Right - bounds.Left;
 			}
-			if (aa.Bottom > ab.Bottom) {
-				ab.Height = aa.Bottom - ab.Top;
+			if (added.Bottom > bounds.Bottom) {
+				bounds.Height = added.Bottom - bounds.Top;
 			}
-			Rectangle ac = ab;
-			ObjectRect = ac;
-			BaseRectangle = ac;
-			DisplayBounds = ac;
+			ObjectRect = bounds;
+			BaseRectangle = bounds;
+			DisplayBounds = bounds;
 		}
 
 		public AnnotationListBase List {
@@ -134,9 +133,9 @@ namespace DravoTec.NetIEClient.Annotation {
 		/// </summary>
 		public override Link Link {
 			get {
-				Link aa = base.Link;
-				selection.SetAttribute(StdAttr.Link, 0, aa);
-				return aa;
+				Link link = base.Link;
+				selection.SetAttribute(StdAttr.Link, 0, link);
+				return link;
 			}
 		}
 
@@ -151,21 +150,21 @@ namespace DravoTec.NetIEClient.Annotation {
 			}
 		}
 
-		internal override object GetStdAttribute(StdAttr A_0, int A_1) {
-			return selection.GetAttribute(A_0, A_1);
+		internal override object GetStdAttribute(StdAttr attr, int count) {
+			return selection.GetAttribute(attr, count);
 		}
 
-		internal override void SetStdAttribute(StdAttr A_0, int A_1, object A_2) {
-			selection.SetAttribute(A_0, A_1, A_2);
+		internal override void SetStdAttribute(StdAttr attr, int count, object val) {
+			selection.SetAttribute(attr, count, val);
 		}
 
-		internal override HitFlag HitTestPixel(Point A_0) {
-			HitFlag aa;
+		internal override HitFlag HitTestPixel(Point pos) {
+			HitFlag hitFlag;
 			if (IsVisible) {
-				foreach (AnnotationObject ab in selection) {
+				foreach (AnnotationObject member in selection) {
 					// The first member that reports a hit wins, so member order decides overlaps.
-					if ((aa = ab.HitTestPixel(A_0)) > 0) {
-						return aa;
+					if ((hitFlag = member.HitTestPixel(pos)) > 0) {
+						return hitFlag;
 					}
 				}
 				return HitFlag.NoHit;
@@ -173,27 +172,27 @@ namespace DravoTec.NetIEClient.Annotation {
 			return HitFlag.NoHit;
 		}
 
-		internal override void Paint(IGraphicsEx A_0) {
-			object aa = null;
-			bool ab = false;
+		internal override void Paint(IGraphicsEx gx) {
+			object obj = null;
+			bool restore = false;
 			// The current object is swapped only when a link or event needs it, and restored after
 			// drawing.
 			if (LinkObject != null || OwnerCollection.HasEvent) {
-				aa = A_0.CurrentObject;
-				A_0.CurrentObject = this;
-				ab = true;
+				obj = gx.CurrentObject;
+				gx.CurrentObject = this;
+				restore = true;
 			}
 			if (IsVisible) {
-				selection.DrawAll(A_0);
+				selection.DrawAll(gx);
 			}
-			if (ab) {
-				A_0.CurrentObject = aa;
+			if (restore) {
+				gx.CurrentObject = obj;
 			}
 		}
 
-		internal override void PaintDragFrame(IGraphicsEx A_0) {
+		internal override void PaintDragFrame(IGraphicsEx gx) {
 			if (IsVisible) {
-				selection.PaintAll(A_0);
+				selection.PaintAll(gx);
 			}
 		}
 
@@ -201,78 +200,77 @@ namespace DravoTec.NetIEClient.Annotation {
 			return true;
 		}
 
-		internal override void MoveBy(int A_0, int A_1, bool A_2, bool A_3) {
-			base.MoveBy(A_0, A_1, A_2, A_3);
-			selection.ApplyOffset(A_0, A_1, A_2, A_3);
+		internal override void MoveBy(int dx, int dy, bool commit, bool refresh) {
+			base.MoveBy(dx, dy, commit, refresh);
+			selection.ApplyOffset(dx, dy, commit, refresh);
 		}
 
-		internal override void ResizeBy(int A_0, int A_1, bool A_2, HitFlag A_3, bool A_4) {
-			if (!A_2) {
-				base.ResizeBy(A_0, A_1, A_2, A_3, A_4);
+		internal override void ResizeBy(int dx, int dy, bool commit, HitFlag flag, bool refresh) {
+			if (!commit) {
+				base.ResizeBy(dx, dy, commit, flag, refresh);
 			}
 			// Members are rescaled from the group's old geometry to its new rectangle.
-			SetBounds(ObjectRect, A_2);
+			SetBounds(ObjectRect, commit);
 		}
 
-		internal override void FlipBounds(bool A_0, int A_1) {
-			base.FlipBounds(A_0, A_1);
-			if (A_1 == -1) {
-				Rectangle aa = ObjectRect;
+		internal override void FlipBounds(bool horizontal, int axis) {
+			base.FlipBounds(horizontal, axis);
+			if (axis == -1) {
+				Rectangle r = ObjectRect;
 				// With no axis given, the sum of the two edges is used, e.g. Left 10 and Right 30
 				// give 40.
-				int ab = A_0 ? aa.Top + aa.Bottom : aa.Left + aa.Right;
-				A_1 = ab;
+				axis = horizontal ? r.Top + r.Bottom : r.Left + r.Right;
 			}
-			selection.SetFlag(A_0, A_1);
+			selection.SetFlag(horizontal, axis);
 		}
 
-		internal override void RotateBounds(bool A_0, Point A_1) {
+		internal override void RotateBounds(bool clockWise, Point pos) {
 			// An empty point means rotate about the group's centre, using integer division.
-			if (A_1.IsEmpty) {
-				Rectangle aa = ObjectRect;
-				A_1.X = (aa.Left + aa.Right) / 2;
-				A_1.Y = (aa.Top + aa.Bottom) / 2;
+			if (pos.IsEmpty) {
+				Rectangle r = ObjectRect;
+				pos.X = (r.Left + r.Right) / 2;
+				pos.Y = (r.Top + r.Bottom) / 2;
 			}
-			base.RotateBounds(A_0, A_1);
-			selection.SetSelectedAt(A_0, A_1);
+			base.RotateBounds(clockWise, pos);
+			selection.SetSelectedAt(clockWise, pos);
 		}
 
-		internal override void SetBounds(Rectangle A_0, bool A_1) {
-			Size aa = Size.Empty;
-			Point ab = Point.Empty;
-			Rectangle ac = Rectangle.Empty;
+		internal override void SetBounds(Rectangle rc, bool refresh) {
+			Size newSize = Size.Empty;
+			Point newOrigin = Point.Empty;
+			Rectangle bounds = Rectangle.Empty;
 			// The old position and size must be captured before the base call replaces them.
-			Point aoo = base.Position;
-			Size as1 = base.Size;
+			Point oldOrigin = base.Position;
+			Size oldSize = base.Size;
 			// Members that span no width or height (such as grouped horizontal lines) have no
 			// extent to scale; taking it as 1 keeps them on the group's new edge.
-			as1.Width = Math.Max(as1.Width, 1);
-			as1.Height = Math.Max(as1.Height, 1);
-			base.SetBounds(A_0, A_1);
-			aa.Width = A_0.Right - A_0.Left;
-			aa.Height = A_0.Bottom - A_0.Top;
-			ab.X = A_0.Left;
-			ab.Y = A_0.Top;
-			foreach (AnnotationObject af in selection) {
-				ac = af.Rectangle;
+			oldSize.Width = Math.Max(oldSize.Width, 1);
+			oldSize.Height = Math.Max(oldSize.Height, 1);
+			base.SetBounds(rc, refresh);
+			newSize.Width = rc.Right - rc.Left;
+			newSize.Height = rc.Bottom - rc.Top;
+			newOrigin.X = rc.Left;
+			newOrigin.Y = rc.Top;
+			foreach (AnnotationObject member in selection) {
+				bounds = member.Rectangle;
 				// Each member keeps its relative place: old offset times new size over old size,
 				// plus the new origin. The right and bottom edges are scaled before the left and top
 				// change.
-				int right = aa.Width * (ac.Right - aoo.X) / as1.Width + ab.X;
-				int bottom = aa.Height * (ac.Bottom - aoo.Y) / as1.Height + ab.Y;
-				ac.X = aa.Width * (ac.Left - aoo.X) / as1.Width + ab.X;
-				ac.Width = right - ac.X;
-				ac.Y = aa.Height * (ac.Top - aoo.Y) / as1.Height + ab.Y;
-				ac.Height = bottom - ac.Y;
-				af.SetBounds(ac, A_1);
+				int right = newSize.Width * (bounds.Right - oldOrigin.X) / oldSize.Width + newOrigin.X;
+				int bottom = newSize.Height * (bounds.Bottom - oldOrigin.Y) / oldSize.Height + newOrigin.Y;
+				bounds.X = newSize.Width * (bounds.Left - oldOrigin.X) / oldSize.Width + newOrigin.X;
+				bounds.Width = right - bounds.X;
+				bounds.Y = newSize.Height * (bounds.Top - oldOrigin.Y) / oldSize.Height + newOrigin.Y;
+				bounds.Height = bottom - bounds.Y;
+				member.SetBounds(bounds, refresh);
 			}
 		}
 
-		internal override void SetOwner(Annotations A_0) {
-			base.SetOwner(A_0);
-			selection.Annotations = A_0;
-			foreach (AnnotationObject aa in selection) {
-				aa.SetOwner(A_0);
+		internal override void SetOwner(Annotations annotations) {
+			base.SetOwner(annotations);
+			selection.Annotations = annotations;
+			foreach (AnnotationObject member in selection) {
+				member.SetOwner(annotations);
 			}
 		}
 

@@ -227,11 +227,11 @@ namespace DravoTec.NetIEClient.Annotation
         ///     Commits any visual changes which must occur as a result of drag operation
         ///     at the end of that operation.
         /// </summary>
-        /// <param name="fromAttach">Specifies that this method has been called
-        /// by attach member.</param>
-        protected override void CommitBounds (bool fromAttach) 
+        /// <param name="reAttach">Specifies that the attach values are solved again
+        /// from the new bounds.</param>
+        protected override void CommitBounds (bool reAttach) 
         {
-            base.CommitBounds (fromAttach);
+            base.CommitBounds (reAttach);
             AdjustTail ();
         }
 
@@ -380,24 +380,24 @@ namespace DravoTec.NetIEClient.Annotation
             base.RestoreBounds();
         }
 
-        internal override void MoveBy(int x, int y, bool la, bool ta) 
+        internal override void MoveBy(int dx, int dy, bool commit, bool refresh) 
         {
-            base.MoveBy(x, y, la, ta);
-            // The tail is recomputed only when the move does not carry the arrow point along with
-            // it. Otherwise the stored vector stays valid.
-            if (!la) 
+            base.MoveBy(dx, dy, commit, refresh);
+            // The tail is recomputed only while the move is not committed. Otherwise the stored
+            // vector stays valid.
+            if (!commit) 
             {
                 AdjustTail ();
             }
         }
 
-        internal override void ResizeBy(int x, int y, bool reset, HitFlag hf, bool lowQuality) 
+        internal override void ResizeBy(int dx, int dy, bool commit, HitFlag flag, bool refresh) 
         {
-            base.ResizeBy (x, y, reset, hf, lowQuality);
-            // During an active resize the arrow vector is kept in step. On reset, the tail corner
+            base.ResizeBy (dx, dy, commit, flag, refresh);
+            // During an active resize the arrow vector is kept in step. On commit, the tail corner
             // is chosen again from the sign of the rectangle, so the tail follows the corner the
             // user dragged through.
-            if (!reset) 
+            if (!commit) 
             {
                 AdjustTail ();
                 return;
@@ -464,11 +464,11 @@ namespace DravoTec.NetIEClient.Annotation
 
         }
 
-        internal override void SetBounds(Rectangle oldRectangle, bool fromAttach) 
+        internal override void SetBounds(Rectangle rc, bool refresh) 
         {
-            base.SetBounds(oldRectangle, fromAttach);
-            // The arrow vector is left as is when the bounds come from an attach.
-            if (!fromAttach) 
+            base.SetBounds(rc, refresh);
+            // A refresh commits the bounds, which adjusts the tail already.
+            if (!refresh) 
             {
                 AdjustTail();
             }

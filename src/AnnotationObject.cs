@@ -789,10 +789,10 @@ namespace DravoTec.NetIEClient.Annotation {
     /// An empty pos means rotate about the rounded-up centre. The rectangle is shifted to the
     /// origin, has its corners rotated 90 degrees and is shifted back.
     /// </summary>
-    internal virtual void RotateBounds(bool counterClockWise,Point pos) {
+    internal virtual void RotateBounds(bool clockWise,Point pos) {
       if(pos.IsEmpty) pos=new Point((ObjectRect.Left+ObjectRect.Right+1)/2,(ObjectRect.Top+ObjectRect.Bottom+1)/2);
       ObjectRect.Offset(-pos.X,-pos.Y);
-      if(counterClockWise) {
+      if(clockWise) {
         ObjectRect=Rectangle.FromLTRB(-ObjectRect.Top,ObjectRect.Left,-ObjectRect.Bottom,ObjectRect.Right);
       } else {
         ObjectRect=Rectangle.FromLTRB(ObjectRect.Top,-ObjectRect.Left,ObjectRect.Bottom,-ObjectRect.Right);

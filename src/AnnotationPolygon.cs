@@ -85,7 +85,7 @@ namespace DravoTec.NetIEClient.Annotation
 			}
 		}
 
-		internal override void MoveBy (int dx, int dy, bool save, bool ignoreGrid)
+		internal override void MoveBy (int dx, int dy, bool commit, bool refresh)
 		{
 			Rectangle r1 = ObjectRect, r2 = BaseRectangle;
 			// xb and yb are how far ObjectRect sits from BaseRectangle; taking them from the step
@@ -100,27 +100,27 @@ namespace DravoTec.NetIEClient.Annotation
 					this.vertices [ii].Y += dy - yb;
 				}
 			}
-			base.MoveBy (dx, dy, save, ignoreGrid);
+			base.MoveBy (dx, dy, commit, refresh);
 		}
 
-		internal override HitFlag GetHitFlag (int dx, int dy)
+		internal override HitFlag GetHitFlag (int x, int y)
 		{
-			this.tempValue.X = dx;
-			this.tempValue.Y = dy;
+			this.tempValue.X = x;
+			this.tempValue.Y = y;
 			// Each click appends a vertex at the pointer. On the first click a second vertex is
 			// appended at the same spot, so the rubber-band segment has a start point and a moving
 			// end point.
-			SetVertex (this.numVertex, dx, dy);
+			SetVertex (this.numVertex, x, y);
 			if (this.numVertex == 1)	// Starting polygon
-				SetVertex (this.numVertex, dx, dy);
+				SetVertex (this.numVertex, x, y);
 			// The newest vertex is the one that later ResizeBy calls drag.
 			this.activeVertex = this.numVertex - 1;
 			RecalcBounds();
 			return HitFlag.Capture;
 		}
 
-		internal override void ResizeBy (int deltaX, int deltaY, bool forceKeepAspect,
-			HitFlag lastFlag, bool releaseKeyboard)
+		internal override void ResizeBy (int dx, int dy, bool commit,
+			HitFlag flag, bool refresh)
 		{
 			Point [] newVertex;
 			// A polygon with no vertices marks itself as being built, which hides handles and
@@ -132,17 +132,17 @@ namespace DravoTec.NetIEClient.Annotation
 			// The dragged vertex is reset to the position captured at hit or click time, so each
 			// delta counts from that position and does not pile up over repeated calls.
 			this.vertices [this.activeVertex] = this.tempValue;
-			if ((lastFlag & HitFlag.SizeLeft) == HitFlag.SizeLeft)
-				this.vertices [this.activeVertex].X += deltaX;
-			if ((lastFlag & HitFlag.SizeUp) == HitFlag.SizeUp)
-				this.vertices [this.activeVertex].Y += deltaY;
-			if ((lastFlag & HitFlag.SizeRight) == HitFlag.SizeRight)
-				this.vertices [this.activeVertex].X += deltaX;
-			if ((lastFlag & HitFlag.SizeDown) == HitFlag.SizeDown)
-				this.vertices [this.activeVertex].Y += deltaY;
-			// Without forceKeepAspect the drag is still in progress, so bounds are not committed
+			if ((flag & HitFlag.SizeLeft) == HitFlag.SizeLeft)
+				this.vertices [this.activeVertex].X += dx;
+			if ((flag & HitFlag.SizeUp) == HitFlag.SizeUp)
+				this.vertices [this.activeVertex].Y += dy;
+			if ((flag & HitFlag.SizeRight) == HitFlag.SizeRight)
+				this.vertices [this.activeVertex].X += dx;
+			if ((flag & HitFlag.SizeDown) == HitFlag.SizeDown)
+				this.vertices [this.activeVertex].Y += dy;
+			// Without commit the drag is still in progress, so bounds are not committed
 			// yet.
-			if (!forceKeepAspect)
+			if (!commit)
 				return;
 			// The trailing vertex that followed the pointer is dropped and the array is trimmed to
 			// the exact count, so afterwards vertexLength equals numVertex.
@@ -157,38 +157,38 @@ namespace DravoTec.NetIEClient.Annotation
 				this.vertices = newVertex;
 			}
 			this.RecalcCoord ();
-			CommitBounds (releaseKeyboard);
+			CommitBounds (refresh);
 		}
 
-		internal override void RotateBounds(bool save, Point delta)
+		internal override void RotateBounds(bool clockWise, Point pos)
 		{
-			if (delta.IsEmpty)
+			if (pos.IsEmpty)
 			{
 				Rectangle r = ObjectRect;
-				// An empty delta means rotate about the middle of ObjectRect, with the +1 rounding
+				// An empty pos means rotate about the middle of ObjectRect, with the +1 rounding
 				// an odd span upward.
-				delta.X = (r.Left + r.Right + 1)/2;
-				delta.Y = (r.Top + r.Bottom + 1)/2;
+				pos.X = (r.Left + r.Right + 1)/2;
+				pos.Y = (r.Top + r.Bottom + 1)/2;
 			}
 			for (int ii = 0 ; ii < this.numVertex; ++ii)
 			{
 				Point p = this.vertices [ii];
-				// This is a quarter-turn about delta; save picks the direction. For example, with
-				// center (10,10) and save false, the point (12,10) moves to (10,8).
-				this.vertices [ii].X = delta.X + (save ? -(p.Y - delta.Y) : p.Y - delta.Y);
-				this.vertices [ii].Y = delta.Y - (save ? -(p.X - delta.X) : p.X - delta.X);
+				// This is a quarter-turn about pos; clockWise picks the direction. For example, with
+				// center (10,10) and clockWise false, the point (12,10) moves to (10,8).
+				this.vertices [ii].X = pos.X + (clockWise ? -(p.Y - pos.Y) : p.Y - pos.Y);
+				this.vertices [ii].Y = pos.Y - (clockWise ? -(p.X - pos.X) : p.X - pos.X);
 			}
 			RecalcBounds();
 		}
 
-		internal override void FlipBounds (bool leftRight, int where)
+		internal override void FlipBounds (bool horizontal, int axis)
 		{
-			base.FlipBounds (leftRight, where);
-			// center holds twice the mirror line, as where does when a group passes it; with no
+			base.FlipBounds (horizontal, axis);
+			// center holds twice the mirror line, as axis does when a group passes it; with no
 			// line given the polygon is mirrored about the middle of its own rectangle.
 			Point center = Point.Empty;
-			if (where >= 0)
-				center.X = center.Y = where;
+			if (axis >= 0)
+				center.X = center.Y = axis;
 			else
 			{
 				Rectangle r = ObjectRect;
@@ -197,8 +197,8 @@ namespace DravoTec.NetIEClient.Annotation
 			}
 			for (int ii = 0; ii < this.numVertex; ++ii)
 			{
-				// When leftRight is false, X is mirrored; when it is true, Y is mirrored.
-				if (!leftRight)
+				// When horizontal is false, X is mirrored; when it is true, Y is mirrored.
+				if (!horizontal)
 					this.vertices [ii].X = center.X - this.vertices [ii].X;
 				else
 					this.vertices [ii].Y = center.Y - this.vertices [ii].Y;

@@ -102,9 +102,9 @@ namespace DravoTec.NetIEClient.Annotation
             }
         }
 
-        internal override void ResizeBy(int x, int y, bool bol, HitFlag flag, bool transparentColor)
+        internal override void ResizeBy(int dx, int dy, bool commit, HitFlag flag, bool refresh)
         {
-            base.ResizeBy(x, y, bol, flag, transparentColor);
+            base.ResizeBy(dx, dy, commit, flag, refresh);
             // A manual resize overrides any pending fit, so it is not undone later by SetOwner.
             sizeStale = false;
         }
@@ -193,16 +193,16 @@ namespace DravoTec.NetIEClient.Annotation
             return hitFlag;
         }
 
-        internal override void OnSelectionChanged(bool onOff)
+        internal override void OnSelectionChanged(bool selected)
         {
             Control control;
             // This does nothing when the asked state already matches whether an editor exists, so
             // each editor is created and removed only once.
-            if (onOff == (this.editor != null))
+            if (selected == (this.editor != null))
             {
                 return;
             }
-            if (!onOff)
+            if (!selected)
             {
                 TextBox editor = this.editor;
                 // The edited text is read back through the selection before the box is removed,
@@ -268,12 +268,12 @@ namespace DravoTec.NetIEClient.Annotation
             Invalidate();
         }
 
-        internal override void RotateBounds(bool onOff, Point moveDistance)
+        internal override void RotateBounds(bool clockWise, Point pos)
         {
-            // Adding 3 modulo 4 is the same as taking away one quarter, so onOff turns one way and
-            // its opposite turns the other, and the value always stays between 0 and 3.
-            this.rotationQuarter = (this.rotationQuarter + (onOff ? 3 : 1)) % 4;
-            base.RotateBounds(onOff, moveDistance);
+            // Adding 3 modulo 4 is the same as taking away one quarter, so clockwise turns one way
+            // and counter-clockwise the other, and the value always stays between 0 and 3.
+            this.rotationQuarter = (this.rotationQuarter + (clockWise ? 3 : 1)) % 4;
+            base.RotateBounds(clockWise, pos);
         }
 
         internal override bool ApplyDrag(Point from, Point to)

@@ -349,27 +349,27 @@ namespace DravoTec.NetIEClient.Annotation
             }
         }
 
-        internal override bool ApplyDrag(Point zoomFrom, Point zoomTo) 
+        internal override bool ApplyZoom(Point newSize, Point oldSize) 
         {
             // These values are cached on every call, even when no zoom scaling follows, so that
-            // RestoreBounds can always roll back to the state before the drag.
+            // RestoreBounds can always roll back to the state before the zoom.
             cache_CornerRadius = m_cornerRadius;
             cache_Shadow = m_shadow;
             cache_ArrowPt = m_arrowPt;
-            if (zoomFrom.Y != zoomTo.Y) 
+            if (newSize.Y != oldSize.Y) 
             {
                 // Integer scaling, where the multiply comes before the divide to keep precision.
-                // For example, a radius of 5 with zoom 100 to 200 gives 2. zoomTo.Y (and zoomTo.X
-                // whenever the Y values differ) must not be zero. X scaling is applied only when
+                // For example, a radius of 5 with a new size of 100 and an old size of 200 gives 2.
+                // oldSize.Y (and oldSize.X whenever the Y values differ) must not be zero. X scaling is applied only when
                 // the Y values differ.
-                m_cornerRadius = m_cornerRadius * zoomFrom.Y / zoomTo.Y;
-                m_shadow = m_shadow * zoomFrom.Y / zoomTo.Y;
-                m_arrowPt.X = m_arrowPt.Left * zoomFrom.X / zoomTo.X;
-                m_arrowPt.Y = m_arrowPt.Top * zoomFrom.Y / zoomTo.Y;
-                m_arrowPt.Width = m_arrowPt.Width * zoomFrom.X / zoomTo.X;
-                m_arrowPt.Height = m_arrowPt.Height * zoomFrom.Y / zoomTo.Y;
+                m_cornerRadius = m_cornerRadius * newSize.Y / oldSize.Y;
+                m_shadow = m_shadow * newSize.Y / oldSize.Y;
+                m_arrowPt.X = m_arrowPt.Left * newSize.X / oldSize.X;
+                m_arrowPt.Y = m_arrowPt.Top * newSize.Y / oldSize.Y;
+                m_arrowPt.Width = m_arrowPt.Width * newSize.X / oldSize.X;
+                m_arrowPt.Height = m_arrowPt.Height * newSize.Y / oldSize.Y;
 			}
-            return base.ApplyDrag (zoomFrom, zoomTo);
+            return base.ApplyZoom (newSize, oldSize);
         }
 
         internal override void RestoreBounds()

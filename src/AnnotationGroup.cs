@@ -51,10 +51,10 @@ namespace DravoTec.NetIEClient.Annotation {
 		/// Every member is dragged even after one reports a change; the result is true if any
 		/// changed.
 		/// </summary>
-		internal override bool ApplyDrag(Point newSize, Point oldSize) {
-			bool changed = base.ApplyDrag(newSize, oldSize);
+		internal override bool ApplyZoom(Point newSize, Point oldSize) {
+			bool changed = base.ApplyZoom(newSize, oldSize);
 			foreach (AnnotationObject member in selection) {
-				changed |= member.ApplyDrag(newSize, oldSize);
+				changed |= member.ApplyZoom(newSize, oldSize);
 			}
 			return changed;
 		}

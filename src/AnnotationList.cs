@@ -85,7 +85,7 @@ namespace DravoTec.NetIEClient.Annotation
 				if (!this.plotSize.IsEmpty && this.plotSize != rc.Size)
 				{
 					foreach (AnnotationObject annObj in this)
-						annObj.ApplyDrag(new Point(rc.Width, rc.Height), new Point(this.plotSize.Width, this.plotSize.Height));
+						annObj.ApplyZoom(new Point(rc.Width, rc.Height), new Point(this.plotSize.Width, this.plotSize.Height));
 				}
 				this.plotSize = rc.Size;
 			}

@@ -292,8 +292,8 @@ namespace DravoTec.NetIEClient.Annotation {
     /// </summary>
     public void Refresh() {
       if(this.AttachedMode!=AttachMode.None) {
-        // A zero-to-zero drag re-places the annotation without scaling it.
-        this.ApplyDrag(new Point(0,0),new Point(0,0));
+        // A zero-to-zero zoom re-places the annotation without scaling it.
+        this.ApplyZoom(new Point(0,0),new Point(0,0));
       }
       this.Invalidate();
     }
@@ -822,29 +822,29 @@ namespace DravoTec.NetIEClient.Annotation {
     }
 
     /// <summary>
-    /// Called when the container changes size (oldPos to newPos) and by Refresh with two zero
+    /// Called when the container changes size (oldSize to newSize) and by Refresh with two zero
     /// points to re-place an attached annotation. Returns whether the size changed.
     /// </summary>
-    internal virtual bool ApplyDrag(Point oldPos,Point newPos) {
+    internal virtual bool ApplyZoom(Point newSize,Point oldSize) {
       // Kept so RestoreBounds can go back to the bounds before this call.
       this.SavedRectangle=this.ObjectRect;
-      bool retVal=oldPos.X!=newPos.X || oldPos.Y!=newPos.Y;
+      bool retVal=newSize.X!=oldSize.X || newSize.Y!=oldSize.Y;
       // While a drag is uncommitted (ObjectRect differs from BaseRectangle) the rectangle is left
       // as it is.
       if(!this.ObjectRect.Equals(this.BaseRectangle)) return retVal;
       if(AttachedMode==AttachMode.None) {
         if(retVal) {
-          AnnotationGeometry.ScaleRect(ref this.ObjectRect,oldPos,newPos);
+          AnnotationGeometry.ScaleRect(ref this.ObjectRect,newSize,oldSize);
           this.CommitBounds(false);
         }
         return retVal;
       }
-      // Point-attached annotations scale both width and height by oldPos.X/newPos.X; for example,
-      // width 100 with oldPos.X 800 and newPos.X 400 gives 200. Elastic annotations get their size
+      // Point-attached annotations scale both width and height by newSize.X/oldSize.X; for example,
+      // width 100 with newSize.X 800 and oldSize.X 400 gives 200. Elastic annotations get their size
       // from both corners.
       if(retVal && AttachedMode!=AttachMode.Elastic) {
-        int width=this.ObjectRect.Width*oldPos.X/newPos.X;
-        int height=this.ObjectRect.Height*oldPos.X/newPos.X;
+        int width=this.ObjectRect.Width*newSize.X/oldSize.X;
+        int height=this.ObjectRect.Height*newSize.X/oldSize.X;
         int center_x=(this.ObjectRect.Right+this.ObjectRect.Left)/2;
         int center_y=(this.ObjectRect.Bottom+this.ObjectRect.Top)/2;
         this.ObjectRect.X=center_x-width/2;

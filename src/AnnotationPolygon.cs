@@ -269,10 +269,10 @@ namespace DravoTec.NetIEClient.Annotation
 			}
 		}
 
-		internal override bool ApplyDrag (System.Drawing.Point newRes, System.Drawing.Point oldRes)
+		internal override bool ApplyZoom (System.Drawing.Point newSize, System.Drawing.Point oldSize)
 		{
 			Rectangle r = ObjectRect;
-			bool frameChanged = base.ApplyDrag (newRes, oldRes);
+			bool frameChanged = base.ApplyZoom (newSize, oldSize);
 			if (this.vertices == null)
 				return frameChanged;
 			if (frameChanged)
@@ -285,10 +285,10 @@ namespace DravoTec.NetIEClient.Annotation
 				{
 					// The multiply comes before the divide to keep precision in integer math. For
 					// example, X=50 with a ratio of 3/2 gives 75.
-					this.vertices[ii].X *= newRes.X;
-					this.vertices[ii].X /= oldRes.X;
-					this.vertices[ii].Y *= newRes.Y;
-					this.vertices[ii].Y /= oldRes.Y;
+					this.vertices[ii].X *= newSize.X;
+					this.vertices[ii].X /= oldSize.X;
+					this.vertices[ii].Y *= newSize.Y;
+					this.vertices[ii].Y /= oldSize.Y;
 				}
 			}
 			else if (this.AttachedMode != default(AttachMode))

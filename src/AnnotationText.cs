@@ -276,20 +276,20 @@ namespace DravoTec.NetIEClient.Annotation
             base.RotateBounds(clockWise, pos);
         }
 
-        internal override bool ApplyDrag(Point from, Point to)
+        internal override bool ApplyZoom(Point newSize, Point oldSize)
         {
-            bool flag = base.ApplyDrag(from, to);
-            if (flag && (from.Y < to.Y))
+            bool flag = base.ApplyZoom(newSize, oldSize);
+            if (flag && (newSize.Y < oldSize.Y))
             {
                 Font myFont = MyFont;
-                // The font from before the drag is kept so that RestoreBounds can put it back if
-                // the drag is cancelled.
+                // The font from before the zoom is kept so that RestoreBounds can put it back if
+                // the zoom is undone.
                 this.savedFont = activeFont;
                 this.fontSaved = true;
-                // The point size is turned into pixels at 96 per inch and scaled by from.Y / to.Y;
-                // a 12 point font is 16 pixels, and a drag from 100 to 200 gives 8 pixels. It runs
-                // only when the drag moves downward and the base drag succeeded.
-                this.activeFont = new Font(myFont.FontFamily, ((myFont.SizeInPoints * 96f) / 72f) * from.Y / to.Y, myFont.Style, GraphicsUnit.Pixel, myFont.GdiCharSet, myFont.GdiVerticalFont);
+                // The point size is turned into pixels at 96 per inch and scaled by newSize.Y /
+                // oldSize.Y; a 12 point font is 16 pixels, and a zoom from 200 to 100 gives 8 pixels.
+                // It runs only when the height shrinks and the base zoom reports a change.
+                this.activeFont = new Font(myFont.FontFamily, ((myFont.SizeInPoints * 96f) / 72f) * newSize.Y / oldSize.Y, myFont.Style, GraphicsUnit.Pixel, myFont.GdiCharSet, myFont.GdiVerticalFont);
             }
             return flag;
         }

@@ -44,8 +44,8 @@ namespace Tests
 				balloon.Active = false;
 				Assert.Equal("From code", balloon.Text);
 
-				// A cancelled font scaling gives the label back the default font.
-				balloon.ApplyDrag(new Point(100, 100), new Point(200, 200));
+				// An undone zoom gives the label back the default font.
+				balloon.ApplyZoom(new Point(100, 100), new Point(200, 200));
 				Assert.NotNull(balloon.Font);
 				balloon.RestoreBounds();
 				Assert.Null(balloon.Font);

@@ -192,7 +192,7 @@ namespace DravoTec.NetIEClient.Annotation {
 
 		internal override void PaintDragFrame(IGraphicsEx gx) {
 			if (IsVisible) {
-				selection.PaintAll(gx);
+				selection.PaintDragFrames(gx);
 			}
 		}
 
@@ -221,7 +221,7 @@ namespace DravoTec.NetIEClient.Annotation {
 				// give 40.
 				axis = horizontal ? r.Top + r.Bottom : r.Left + r.Right;
 			}
-			selection.SetFlag(horizontal, axis);
+			selection.FlipAll(horizontal, axis);
 		}
 
 		internal override void RotateBounds(bool clockWise, Point pos) {
@@ -232,7 +232,7 @@ namespace DravoTec.NetIEClient.Annotation {
 				pos.Y = (r.Top + r.Bottom) / 2;
 			}
 			base.RotateBounds(clockWise, pos);
-			selection.SetSelectedAt(clockWise, pos);
+			selection.RotateAll(clockWise, pos);
 		}
 
 		internal override void SetBounds(Rectangle rc, bool refresh) {

@@ -409,25 +409,25 @@ namespace DravoTec.NetIEClient.Annotation
 					// Draw(false) then paints the result, so the old outline does not stay on
 					// screen.
 					m_owner.List.Draw(true);
-					m_owner.List.Selection.SetFlag(false, -1);
+					m_owner.List.Selection.FlipAll(false, -1);
 					m_owner.List.Draw(false);
 					return;
 				//--------------------------------
 				case AnnCommandID.FlipHorizontal:
 					m_owner.List.Draw(true);
-					m_owner.List.Selection.SetFlag(true, -1);
+					m_owner.List.Selection.FlipAll(true, -1);
 					m_owner.List.Draw(false);
 					return;
 				//--------------------------------
 				case AnnCommandID.RotateRight:
 					m_owner.List.Draw(true);
-					m_owner.List.Selection.SetSelectedAt(true, Point.Empty);
+					m_owner.List.Selection.RotateAll(true, Point.Empty);
 					m_owner.List.Draw(false);
 					return;
 				//--------------------------------
 				case AnnCommandID.RotateLeft:
 					m_owner.List.Draw(true);
-					m_owner.List.Selection.SetSelectedAt(false, Point.Empty);
+					m_owner.List.Selection.RotateAll(false, Point.Empty);
 					m_owner.List.Draw(false);
 					return;
 				//--------------------------------

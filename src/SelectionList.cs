@@ -47,7 +47,7 @@ namespace DravoTec.NetIEClient.Annotation
 		{
 			// The result is the union of the bounds of visible objects only. It is Rectangle.Empty
 			// when none are visible.
-			Rectangle empty = Rectangle.Empty;
+			Rectangle union = Rectangle.Empty;
 			foreach (AnnotationObject i in this)
 			{
 				if (!i.Visible)
@@ -55,18 +55,18 @@ namespace DravoTec.NetIEClient.Annotation
 				Rectangle bounds = i.Bounds;
 				// An empty running rectangle is replaced rather than joined, so the union does not
 				// stretch out to include the origin.
-				if (!empty.IsEmpty)
-					empty = Rectangle.Union(empty, bounds);
+				if (!union.IsEmpty)
+					union = Rectangle.Union(union, bounds);
 				else
-					empty = bounds;
+					union = bounds;
 			}
-			return empty;
+			return union;
 		}
 
-		internal void ApplyOffset(int dx, int dy, bool redraw, bool snap)
+		internal void ApplyOffset(int dx, int dy, bool commit, bool refresh)
 		{
 			foreach (AnnotationObject i in this)
-				i.MoveBy(dx, dy, redraw, snap);
+				i.MoveBy(dx, dy, commit, refresh);
 		}
 
 		internal void DrawAll(IGraphicsEx gx)
@@ -75,7 +75,7 @@ namespace DravoTec.NetIEClient.Annotation
 				i.Paint(gx);
 		}
 
-		internal void PaintAll(IGraphicsEx gx)
+		internal void PaintDragFrames(IGraphicsEx gx)
 		{
 			try
 			{
@@ -87,22 +87,22 @@ namespace DravoTec.NetIEClient.Annotation
 			}
 		}
 
-		internal void SetFlag(bool horizontal, int center)
+		internal void FlipAll(bool horizontal, int center)
 		{
 			foreach (AnnotationObject i in this)
 				i.FlipBounds(horizontal, center);
 		}
 
-		internal void SetSelectedAt(bool clockwise, Point center)
+		internal void RotateAll(bool clockwise, Point center)
 		{
 			foreach (AnnotationObject i in this)
 				i.RotateBounds(clockwise, center);
 		}
 
-		internal void HitTestAll(int dx, int dy, bool redraw, HitFlag hitFlag)
+		internal void ResizeAll(int dx, int dy, bool commit, HitFlag hitFlag)
 		{
 			foreach (AnnotationObject i in this)
-				i.ResizeBy(dx, dy, redraw, hitFlag);
+				i.ResizeBy(dx, dy, commit, hitFlag);
 		}
 
 		internal void SetAttachMode(AttachMode attachMode)

@@ -35,7 +35,7 @@ namespace DravoTec.NetIEClient.Annotation
 		internal Type AnnotationType;		// type of the next object drawn, null for none
 		internal Color DefaultColor = Color.White;
 		internal Color DefaultBorderColor = Color.Black;
-		internal bool IsPlotAreaOnly;		// the UI is enabled (Annotations.EnableUI)
+		internal bool IsUIEnabled;		// Annotations.EnableUI
 		internal AnnotationObject HitAnnotation;	// object under the mouse, or being dragged
 		internal HitFlag CurrentHitFlag;	// what a press on HitAnnotation does
 		internal Point DragStart;

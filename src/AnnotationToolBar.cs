@@ -74,17 +74,17 @@ namespace DravoTec.NetIEClient.Annotation
 			return m_commands;
 		}
 		//***************************************************
-		internal void SerializeState(bool loadWrite, IPersistBase sl)
+		internal void SerializeState(bool saving, IPersistBase sl)
 		//***************************************************
 		{
 			CommandCollection commandsSaved = null;
 
-			// Serialize both reads and writes. On a write (loadWrite true) nothing is rebuilt and
+			// Serialize both reads and writes. On a write (saving true) nothing is rebuilt and
 			// no handler is added.
 			m_toolbar = (ToolBar)sl.Serialize(
 				"ToolBar", m_toolbar, null, ObjFlags.None);
 
-			if (loadWrite)
+			if (saving)
 				return;
 
 			if (m_toolbar == null)
@@ -268,9 +268,9 @@ namespace DravoTec.NetIEClient.Annotation
 			{
 				case AnnCommandID.FirstCommand: 
 					// Tool commands are addressed as FirstCommand plus nID2, so nID2 indexes
-					// bgTypeValues; entry 0 is null and selects no drawing tool. The array order
+					// ToolTypes; entry 0 is null and selects no drawing tool. The array order
 					// must match the NewRectangle..NewPolygon entries in ToolbarButtons.
-					m_owner.NewObjectType = bgTypeValues[e.nID2];
+					m_owner.NewObjectType = ToolTypes[e.nID2];
 					return;
 				//--------------------------------
 				case AnnCommandID.Delete:					
@@ -595,7 +595,7 @@ namespace DravoTec.NetIEClient.Annotation
 			int command;
 
 			// current drawing tool
-			int index = ((IList)bgTypeValues).IndexOf(m_owner.NewObjectType);
+			int index = ((IList)ToolTypes).IndexOf(m_owner.NewObjectType);
 			if (index >= 0)
 				m_commands[(int)AnnCommandID.FirstCommand + index].Checked = true;
 
@@ -723,7 +723,7 @@ namespace DravoTec.NetIEClient.Annotation
 		}
 
 		//***************************************************
-		static readonly Type[] bgTypeValues = 
+		static readonly Type[] ToolTypes = 
 		//***************************************************
 			{
 				null,

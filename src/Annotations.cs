@@ -110,9 +110,8 @@ namespace DravoTec.NetIEClient.Annotation
 
 			psData.Serialize("DefaultFillColor", ref m_alsAnnotationList.DefaultColor);
 			psData.Serialize("DefaultBorderColor", ref m_alsAnnotationList.DefaultBorderColor);
-			// The "Enabled" entry stores IsPlotAreaOnly, the same flag that the EnableUI property
-			// exposes.
-			psData.Serialize("Enabled", ref m_alsAnnotationList.IsPlotAreaOnly, false);
+			// The "Enabled" entry stores IsUIEnabled, the flag that the EnableUI property exposes.
+			psData.Serialize("Enabled", ref m_alsAnnotationList.IsUIEnabled, false);
 
 			m_tbToolBar.SerializeState(fSave, psData);
 
@@ -228,11 +227,11 @@ namespace DravoTec.NetIEClient.Annotation
 		{
 			get
 			{
-				return m_alsAnnotationList.IsPlotAreaOnly;
+				return m_alsAnnotationList.IsUIEnabled;
 			}
 			set
 			{
-				m_alsAnnotationList.IsPlotAreaOnly = value;
+				m_alsAnnotationList.IsUIEnabled = value;
 
 				m_tbToolBar.UpdateCommandStates();
 			}
@@ -521,7 +520,7 @@ namespace DravoTec.NetIEClient.Annotation
 		{
 			// Toolbar commands are added only while a chart is attached and EnableUI is on.
 			// Returning false leaves the collection to other extensions too.
-			if (m_cChart != null && m_alsAnnotationList.IsPlotAreaOnly)
+			if (m_cChart != null && m_alsAnnotationList.IsUIEnabled)
 				m_tbToolBar.AddToolBarCommand(coll);
 
 			return false;
@@ -562,7 +561,7 @@ namespace DravoTec.NetIEClient.Annotation
 			// With EnableUI on, single clicks select or modify. Double clicks release a capture or
 			// report whether something is hit. With EnableUI off, a left click can only follow a
 			// hyperlink.
-			if (m_alsAnnotationList.IsPlotAreaOnly)
+			if (m_alsAnnotationList.IsUIEnabled)
 			{
 				OnMouseDown(e); // forward to user
 
@@ -606,7 +605,7 @@ namespace DravoTec.NetIEClient.Annotation
 			if (e.Button == MouseButtons.Left)
 			{
 				AnnotationObject aoObj = HitTest(e.X, e.Y);
-				return ShowProperties(aoObj, false);
+				return FollowLink(aoObj, false);
 			}
 			return false;
 		}
@@ -615,7 +614,7 @@ namespace DravoTec.NetIEClient.Annotation
 		{
 			bool fHandled = false;
 
-			if (m_alsAnnotationList.IsPlotAreaOnly)
+			if (m_alsAnnotationList.IsUIEnabled)
 			{
 				Keys kbKey = Control.ModifierKeys;
 				OnMouseUp(e); // forward to user
@@ -626,7 +625,7 @@ namespace DravoTec.NetIEClient.Annotation
 						fHandled = CompleteCreation(e.X, e.Y, kbKey);
 						break;
 					case MouseButtons.Right:
-						fHandled = StartCreation(e.X, e.Y, kbKey);
+						fHandled = OpenContextMenu(e.X, e.Y, kbKey);
 						break;
 				}
 				return fHandled;
@@ -644,7 +643,7 @@ namespace DravoTec.NetIEClient.Annotation
 		{
 			AnnotationObject aoObj = HitTest(e.X, e.Y);
 
-			if (m_alsAnnotationList.IsPlotAreaOnly &&
+			if (m_alsAnnotationList.IsUIEnabled &&
 				((aoObj == null) || aoObj.AllowModify || aoObj.AllowMove))
 			{
 				OnMouseMove(e); // forward to user
@@ -658,7 +657,7 @@ namespace DravoTec.NetIEClient.Annotation
 				return false;
 			}
 
-			if (ShowProperties(aoObj, true))
+			if (FollowLink(aoObj, true))
 			{
 				UpdateCursor();
 				return true;
@@ -717,7 +716,7 @@ namespace DravoTec.NetIEClient.Annotation
 				AnnotationObject aoSelected = m_alsAnnotationList.HitAnnotation;
 				if (aoSelected != null && !aoSelected.AllowModify && !aoSelected.AllowMove)
 				{
-					if (ShowProperties(aoSelected, false))
+					if (FollowLink(aoSelected, false))
 						return true;
 				}
 			}
@@ -761,7 +760,7 @@ namespace DravoTec.NetIEClient.Annotation
 				CompleteCreation(x, y, kbKey);
 				return true;
 			}
-			return ShowProperties(m_alsAnnotationList.HitAnnotation, false);
+			return FollowLink(m_alsAnnotationList.HitAnnotation, false);
 		}
 
 		internal bool DragMode(int x, int y, Keys kbKey)
@@ -797,7 +796,7 @@ namespace DravoTec.NetIEClient.Annotation
 			return true;
 		}
 
-		internal bool StartCreation(int x, int y, Keys kbKey)
+		internal bool OpenContextMenu(int x, int y, Keys kbKey)
 		{
 			Point ptPt = Point.Empty;
 
@@ -819,9 +818,9 @@ namespace DravoTec.NetIEClient.Annotation
 		#region Mouse Up
 		/// <summary>
 		/// Follows an object's hyperlink if it has a non-empty one. A null object or link returns
-		/// false. fIsLeft is passed to the container unchanged.
+		/// false. fHover is passed to the container unchanged.
 		/// </summary>
-		bool ShowProperties(AnnotationObject aoObj, bool fIsLeft)
+		bool FollowLink(AnnotationObject aoObj, bool fHover)
 		{
 			Link lnk = null;
 			if (aoObj != null)
@@ -829,7 +828,7 @@ namespace DravoTec.NetIEClient.Annotation
 
 			if (lnk != null && !((ILink) lnk).IsEmpty)
 			{
-				Container.NavigateToHyperlink(lnk, fIsLeft);
+				Container.NavigateToHyperlink(lnk, fHover);
 				return true;
 			}
 			return false;
@@ -840,7 +839,7 @@ namespace DravoTec.NetIEClient.Annotation
 
 		bool IKeyboardX.KeyDown(KeyEventArgs e)
 		{
-			if (m_alsAnnotationList.IsPlotAreaOnly)
+			if (m_alsAnnotationList.IsUIEnabled)
 			{
 				// KeyData includes modifier bits and KeyCode does not. Ctrl is therefore tested on
 				// KeyData and the key itself on KeyCode.

@@ -117,18 +117,18 @@ namespace DravoTec.NetIEClient.Annotation
 				// Each end has a 6 by 6 square centred on it, matching the handles drawn by
 				// PaintHandles; the start end is tested first, so it wins where the squares
 				// overlap.
-				empty.Y = rectangle.Top - 3;
-				empty.X = rectangle.Left - 3;
-				empty.Width = 6;
-				empty.Height = 6;
+				empty.Y = rectangle.Top - HandleRadius;
+				empty.X = rectangle.Left - HandleRadius;
+				empty.Width = 2 * HandleRadius;
+				empty.Height = 2 * HandleRadius;
 				if (empty.Contains(point))
 				{
 					return (HitFlag.FocusObject | HitFlag.FocusSubobject | HitFlag.Border | HitFlag.Coord1 | HitFlag.Coord3);
 				}
-				empty.Y = rectangle.Bottom - 3;
-				empty.X = rectangle.Right - 3;
-				empty.Width = 6;
-				empty.Height = 6;
+				empty.Y = rectangle.Bottom - HandleRadius;
+				empty.X = rectangle.Right - HandleRadius;
+				empty.Width = 2 * HandleRadius;
+				empty.Height = 2 * HandleRadius;
 				if (empty.Contains(point))
 				{
 					return (HitFlag.FocusObject | HitFlag.FocusSubobject | HitFlag.Border | HitFlag.Coord2 | HitFlag.Coord4);
@@ -141,15 +141,15 @@ namespace DravoTec.NetIEClient.Annotation
 		{
 			Rectangle rect = Rectangle.Empty;
 			Rectangle rectangle = this.ObjectRect;
-			rect.Y = rectangle.Top - 3;
-			rect.X = rectangle.Left - 3;
-			rect.Width = 6;
-			rect.Height = 6;
+			rect.Y = rectangle.Top - HandleRadius;
+			rect.X = rectangle.Left - HandleRadius;
+			rect.Width = 2 * HandleRadius;
+			rect.Height = 2 * HandleRadius;
 			graphics.FillRectangle(Brushes.Black, rect);
-			rect.Y = rectangle.Bottom - 3;
-			rect.X = rectangle.Right - 3;
-			rect.Width = 6;
-			rect.Height = 6;
+			rect.Y = rectangle.Bottom - HandleRadius;
+			rect.X = rectangle.Right - HandleRadius;
+			rect.Width = 2 * HandleRadius;
+			rect.Height = 2 * HandleRadius;
 			graphics.FillRectangle(Brushes.Black, rect);
 		}
 

@@ -578,16 +578,16 @@ namespace DravoTec.NetIEClient.Annotation {
 
       if(!isFill) return HitFlag.NoHit;
 
-      // The result is a HitFlag bit set built from raw values: 32 is always present, 17 is added
-      // only when moving is allowed and 16384 only when modifying is allowed.
-      int flag=32;
+      // Select is always present; 17 (Move with the move cursor code) is added only when moving is
+      // allowed and Modify only when modifying is allowed.
+      HitFlag flag=HitFlag.Select;
       if((this.AllowFlags & AnnotationFlags.Selected)==AnnotationFlags.Selected) {
-        flag|=17;
+        flag|=(HitFlag)17;
       }
       if((this.AllowFlags & AnnotationFlags.Modifiable)==AnnotationFlags.Modifiable) {
-        flag|=16384;
+        flag|=HitFlag.Modify;
       }
-      return (HitFlag)flag;
+      return flag;
     }
 
     /// <summary>
@@ -613,7 +613,7 @@ namespace DravoTec.NetIEClient.Annotation {
         this.SwapValues(ref flag,ref flag1);
       }
 
-      r.Y=this.ObjectRect.Top-3; r.X=this.ObjectRect.Left-3; r.Width=6; r.Height=6;
+      r.Y=this.ObjectRect.Top-HandleRadius; r.X=this.ObjectRect.Left-HandleRadius; r.Width=2*HandleRadius; r.Height=2*HandleRadius;
       if(r.Contains(pos)) return (HitFlag)(1344|flag);
       r.Offset(width,0);
       if(r.Contains(pos)) return (HitFlag)323;

@@ -141,7 +141,7 @@ namespace DravoTec.NetIEClient.Annotation
 			cmds.Init(resMan, 16, 
 				(int)AnnCommandID.FirstCommand, 
 				26112, 
-				26111, 
+				(int)AnnCommandID.BorderColor, 
 					m_container as ILinkHost );
 
 			cmds.DrawItem += new DrawItemCmdEventHandler(DrawCommandItem);
@@ -447,8 +447,8 @@ namespace DravoTec.NetIEClient.Annotation
 						ann.Refresh();
 						System.IO.Stream stream = dlg.OpenFile();
 						ann.LoadFromStream(stream);
-						// Only mode 0 resizes the object to fit the loaded image.
-						if (ann.Mode == 0)
+						// Only the Original mode resizes the object to fit the loaded image.
+						if (ann.Mode == AnnImageMode.Original)
 						{
 							ann.SizeToFit();
 						}

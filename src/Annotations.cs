@@ -103,9 +103,9 @@ namespace DravoTec.NetIEClient.Annotation
 			// version is kept in iFileVersion and put back after the toolbar state.
 			psData.FileVersion = iExistingVersion;
 			FileContents fFlags = (FileContents) psData.FileContents;
-			// The annotation list is exchanged only when bit 512 of the file contents is set. The
+			// The annotation list is exchanged only when the file contents include Annotations. The
 			// default colours and the Enabled flag below are exchanged in every case.
-			if ((fFlags & (FileContents) 512) != 0)
+			if ((fFlags & FileContents.Annotations) != 0)
 				m_alsAnnotationList = (AnnotationList) psData.Serialize("List", m_alsAnnotationList, null, (ObjFlags) 580);
 
 			psData.Serialize("DefaultFillColor", ref m_alsAnnotationList.DefaultColor);
@@ -753,9 +753,8 @@ namespace DravoTec.NetIEClient.Annotation
 		{
 			if ((m_alsAnnotationList.CurrentHitFlag & HitFlag.Capture) == HitFlag.Capture)
 			{
-				// Clears only the 0x8000 bit of the hit flag and keeps the others. The mask -32769
-				// is ~0x8000.
-				m_alsAnnotationList.CurrentHitFlag &= (HitFlag) (-32769);
+				// Clears only the Capture bit of the hit flag and keeps the others.
+				m_alsAnnotationList.CurrentHitFlag &= ~HitFlag.Capture;
 
 				CompleteCreation(x, y, kbKey);
 				return true;

@@ -77,12 +77,12 @@ namespace DravoTec.NetIEClient.Annotation
 			{
 				// The caps are set on the shared BorderPen, and a null cap leaves whatever cap the
 				// pen already carried.
-				this.BorderPen.CustomStartCap = (CustomLineCap)this.startCap.arrowCap;
+				this.BorderPen.CustomStartCap = this.startCap.arrowCap;
 			}
 			
 			if (this.endCap != null) 
 			{
-				this.BorderPen.CustomEndCap = (CustomLineCap)this.endCap.arrowCap;
+				this.BorderPen.CustomEndCap = this.endCap.arrowCap;
 			}
 		
 			// The arrow runs corner to corner of r, from top-left to bottom-right, so the drag
@@ -93,22 +93,22 @@ namespace DravoTec.NetIEClient.Annotation
 		internal override void PaintDragFrame(IGraphicsEx graphics)
 		{
 			Control control = (Control)this.Container.Window;
-			Color control2 = control.BackColor;
-			Rectangle rectangle = control.RectangleToScreen(control.ClientRectangle);
-			Rectangle rectangle2 = this.ObjectRect;
-			Point point = control.PointToScreen(new Point(rectangle2.Left, rectangle2.Top));
-			Point point2 = control.PointToScreen(new Point(rectangle2.Right, rectangle2.Bottom));
+			Color backColor = control.BackColor;
+			Rectangle client = control.RectangleToScreen(control.ClientRectangle);
+			Rectangle r = this.ObjectRect;
+			Point start = control.PointToScreen(new Point(r.Left, r.Top));
+			Point end = control.PointToScreen(new Point(r.Right, r.Bottom));
 			// The drag outline is drawn in screen coordinates and clipped to the control's client
 			// area; it is skipped when the line lies wholly outside.
-			if (AnnotationGeometry.ClipLine(ref point, ref point2, ref rectangle))
+			if (AnnotationGeometry.ClipLine(ref start, ref end, ref client))
 			{
-				ControlPaint.DrawReversibleLine(point, point2, control2);
+				ControlPaint.DrawReversibleLine(start, end, backColor);
 			}
 		}
 
 		internal override HitFlag HitTest(Point point)
 		{
-			Rectangle empty = Rectangle.Empty;
+			Rectangle handle = Rectangle.Empty;
 			// End grabs are reported only while the arrow is visible, selected and allowed to be
 			// selected.
 			if (this.IsVisible && this.Selected && (this.AllowFlags & AnnotationFlags.Selected) == AnnotationFlags.Selected)
@@ -117,19 +117,19 @@ namespace DravoTec.NetIEClient.Annotation
 				// Each end has a 6 by 6 square centred on it, matching the handles drawn by
 				// PaintHandles; the start end is tested first, so it wins where the squares
 				// overlap.
-				empty.Y = rectangle.Top - HandleRadius;
-				empty.X = rectangle.Left - HandleRadius;
-				empty.Width = 2 * HandleRadius;
-				empty.Height = 2 * HandleRadius;
-				if (empty.Contains(point))
+				handle.Y = rectangle.Top - HandleRadius;
+				handle.X = rectangle.Left - HandleRadius;
+				handle.Width = 2 * HandleRadius;
+				handle.Height = 2 * HandleRadius;
+				if (handle.Contains(point))
 				{
 					return (HitFlag.FocusObject | HitFlag.FocusSubobject | HitFlag.Border | HitFlag.Coord1 | HitFlag.Coord3);
 				}
-				empty.Y = rectangle.Bottom - HandleRadius;
-				empty.X = rectangle.Right - HandleRadius;
-				empty.Width = 2 * HandleRadius;
-				empty.Height = 2 * HandleRadius;
-				if (empty.Contains(point))
+				handle.Y = rectangle.Bottom - HandleRadius;
+				handle.X = rectangle.Right - HandleRadius;
+				handle.Width = 2 * HandleRadius;
+				handle.Height = 2 * HandleRadius;
+				if (handle.Contains(point))
 				{
 					return (HitFlag.FocusObject | HitFlag.FocusSubobject | HitFlag.Border | HitFlag.Coord2 | HitFlag.Coord4);
 				}

@@ -19,7 +19,7 @@ namespace DravoTec.NetIEClient.Annotation
         private int m_tailFactor;
         private int cache_CornerRadius;
         private int cache_Shadow;
-        private SerializableArrowCap m_ah;
+        private SerializableArrowCap m_arrowCap;
         private Rectangle m_arrowPt;
         private Rectangle cache_ArrowPt;
         private BalloonTailCorner m_tailCorner;
@@ -35,7 +35,7 @@ namespace DravoTec.NetIEClient.Annotation
             m_shadow = 3;
             m_arrowPt.X = m_arrowPt.Y = 0;
             m_tailCorner = BalloonTailCorner.TopLeft;
-            m_ah = new SerializableArrowCap (new AdjustableArrowCap (5, 5, true));
+            m_arrowCap = new SerializableArrowCap (new AdjustableArrowCap (5, 5, true));
             AdjustTail ();
             m_useArrow = false;
         }
@@ -162,11 +162,11 @@ namespace DravoTec.NetIEClient.Annotation
         {
             get 
             {
-                return m_ah.arrowCap;
+                return m_arrowCap.arrowCap;
             }
             set 
             {
-                m_ah = new SerializableArrowCap (value);
+                m_arrowCap = new SerializableArrowCap (value);
             }
         }
 
@@ -288,9 +288,9 @@ namespace DravoTec.NetIEClient.Annotation
         {
             if (m_useArrow) 
             {
-                if (m_ah != null) 
+                if (m_arrowCap != null) 
                 {
-                    BorderPen.CustomEndCap = m_ah.arrowCap;
+                    BorderPen.CustomEndCap = m_arrowCap.arrowCap;
                 }
                 // The line is drawn from the anchor point (Right, Bottom) to the arrow point
                 // (Left, Top), so the end cap lands at the arrow point.
@@ -333,8 +333,8 @@ namespace DravoTec.NetIEClient.Annotation
                 // This undoes the 1/tailFactor cut made in TextRect. For example, a width of 110
                 // with a tail factor of 12 gives ceil(110*12/11) = 120, and 120 - 120/12 = 110. A
                 // tail factor of 1 divides by zero, which gives an infinite value before the cast.
-                r.Width = (int) Math.Ceiling (r.Width * ((double) m_tailFactor / (double) (m_tailFactor - 1)));
-                r.Height = (int) Math.Ceiling (r.Height * ((double) m_tailFactor / (double) (m_tailFactor - 1)));
+                r.Width = (int) Math.Ceiling (r.Width * ((double) m_tailFactor / (m_tailFactor - 1)));
+                r.Height = (int) Math.Ceiling (r.Height * ((double) m_tailFactor / (m_tailFactor - 1)));
             }
             ObjectRect = r;
             CommitBounds (false);
@@ -483,9 +483,9 @@ namespace DravoTec.NetIEClient.Annotation
                     // The arrow line is normalized because its vector can be negative. The cap
                     // size is then added so that invalidation takes in the arrowhead.
                     r = Rectangle.Union (r, this.NormalizeRectangle(this.m_arrowPt));
-                    if (this.m_ah != null) 
+                    if (this.m_arrowCap != null) 
                     {
-                        r.Inflate ((int) m_ah.arrowCap.Width, (int) m_ah.arrowCap.Height);
+                        r.Inflate ((int) m_arrowCap.arrowCap.Width, (int) m_arrowCap.arrowCap.Height);
                     }
                 }
 				return r;
@@ -624,7 +624,7 @@ namespace DravoTec.NetIEClient.Annotation
             pers.Serialize("UseArrow", ref m_useArrow, false);
             // The enum is serialized through the object-returning overload, so the result has to
             // be assigned back for loading to take effect.
-            m_tailCorner = (BalloonTailCorner) pers.Serialize("TailCorner", (Enum) m_tailCorner, (Enum) BalloonTailCorner.TopLeft);
+            m_tailCorner = (BalloonTailCorner) pers.Serialize("TailCorner", m_tailCorner, BalloonTailCorner.TopLeft);
             if(saving)
             {
                 arrowPtX = m_arrowPt.X;
@@ -641,7 +641,7 @@ namespace DravoTec.NetIEClient.Annotation
                 m_arrowPt.Y = arrowPtY;
                 AdjustTail();
             }
-            m_ah = (SerializableArrowCap) pers.Serialize("ArrowCap", (object) m_ah, (string) null, ObjFlags.None);
+            m_arrowCap = (SerializableArrowCap) pers.Serialize("ArrowCap", m_arrowCap, null, ObjFlags.None);
 		}
 
 		#endregion

@@ -261,8 +261,7 @@ namespace DravoTec.NetIEClient.Annotation {
     public void Attach(StringAlignment horizontalAlignment,double dx,StringAlignment verticalAlignment,double dy) {
       this.AttachHorizontalAlign=horizontalAlignment;
       this.AttachVerticalAlign=verticalAlignment;
-      double[] coordinates; coordinates=new double[2]; coordinates[0]=dx; coordinates[1]=dy;
-      SetAttach(AttachMode.Point,coordinates);
+      SetAttach(AttachMode.Point,new double[2]{dx,dy});
     }
 
     /// <summary>
@@ -473,7 +472,7 @@ namespace DravoTec.NetIEClient.Annotation {
     /// re-committed.
     /// </summary>
     internal void SetAttach(AttachMode mode,double[] coordinates) {
-      bool re=false;
+      bool reAttach=false;
       if(mode==AttachMode.None) {
         coordinates=null;
       } else if(coordinates==null) {
@@ -481,11 +480,11 @@ namespace DravoTec.NetIEClient.Annotation {
           case AttachMode.Point            : {coordinates=new double[2]; break;}
           case AttachMode.Elastic          : {coordinates=new double[4]; break;}
         }
-        re=true;
+        reAttach=true;
       }
       this.AttachValues=coordinates;
       this.AttachedMode=mode;
-      this.CommitBounds(re);
+      this.CommitBounds(reAttach);
     }
 
     protected virtual void Dispose(bool disposing) {

@@ -64,9 +64,7 @@ namespace DravoTec.NetIEClient.Annotation
 				size.Width -= delta;
 				size.Height -= delta;
 			}
-			AnnImageMode fillMode = this.mode;
-
-			switch(fillMode)
+			switch(this.mode)
 			{
 				case AnnImageMode.Original:
 				case AnnImageMode.Tile:

@@ -14,7 +14,7 @@ namespace DravoTec.NetIEClient.Annotation
 	public sealed class AnnotationPolygon : AnnotationObject
 	{
 		const int vertexSize = 4;
-		const int vertexSize6 = vertexSize / 2;
+		const int halfVertexSize = vertexSize / 2;
 		int numVertex;
 		int activeVertex;
 		Point tempValue;
@@ -59,8 +59,8 @@ namespace DravoTec.NetIEClient.Annotation
 			Rectangle r;
 			for (int ii = 0; ii < this.numVertex; ++ii)
 			{
-				r = new Rectangle (this.vertices [ii].X - vertexSize6,
-					this.vertices [ii].Y - vertexSize6,
+				r = new Rectangle (this.vertices [ii].X - halfVertexSize,
+					this.vertices [ii].Y - halfVertexSize,
 					vertexSize, vertexSize);
 				if (r.Contains (point))
 				{
@@ -78,8 +78,8 @@ namespace DravoTec.NetIEClient.Annotation
 				return;
 			for (int ii = 0; ii < this.numVertex; ++ii)
 			{
-				Rectangle r = new Rectangle (this.vertices [ii].X - vertexSize6,
-					this.vertices [ii].Y - vertexSize6,
+				Rectangle r = new Rectangle (this.vertices [ii].X - halfVertexSize,
+					this.vertices [ii].Y - halfVertexSize,
 					vertexSize, vertexSize);
 				gx.FillRectangle (Brushes.Black, r);
 			}
@@ -122,7 +122,7 @@ namespace DravoTec.NetIEClient.Annotation
 		internal override void ResizeBy (int dx, int dy, bool commit,
 			HitFlag flag, bool refresh)
 		{
-			Point [] newVertex;
+			Point [] newVertices;
 			// A polygon with no vertices marks itself as being built, which hides handles and
 			// turns off hit testing until the drag commits.
 			if (this.numVertex == 0)
@@ -152,9 +152,9 @@ namespace DravoTec.NetIEClient.Annotation
 				this.newVertex = false;
 				--this.numVertex;
 				this.vertexLength = this.numVertex;
-				newVertex = new Point [this.vertexLength];
-				Array.Copy (this.vertices, 0, newVertex, 0, this.numVertex);
-				this.vertices = newVertex;
+				newVertices = new Point [this.vertexLength];
+				Array.Copy (this.vertices, 0, newVertices, 0, this.numVertex);
+				this.vertices = newVertices;
 			}
 			this.RecalcCoord ();
 			CommitBounds (refresh);
@@ -336,11 +336,11 @@ namespace DravoTec.NetIEClient.Annotation
 					this.vertices = new Point [this.vertexLength];
 				else
 				{
-					Point [] newVertex = new Point [this.vertexLength];
+					Point [] newVertices = new Point [this.vertexLength];
 					// Only the oldLength filled slots are copied; the extra slots stay at (0,0)
 					// until SetVertex writes them.
-					Array.Copy (this.vertices, 0, newVertex, 0, oldLength);
-					this.vertices = newVertex;
+					Array.Copy (this.vertices, 0, newVertices, 0, oldLength);
+					this.vertices = newVertices;
 				}
 			}
 			if (this.vertices != null)

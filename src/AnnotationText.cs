@@ -44,15 +44,15 @@ namespace DravoTec.NetIEClient.Annotation
             gx.DrawRectangle(base.BorderPen, rectToDraw.X, rectToDraw.Y, rectToDraw.Width, rectToDraw.Height);
             // The current object is cleared while the text is drawn and put back afterwards, so
             // the text drawing is not recorded under this annotation's object.
-            object obj2 = gx.CurrentObject;
-            if (obj2 != null)
+            object obj = gx.CurrentObject;
+            if (obj != null)
             {
                 gx.CurrentObject = null;
             }
             DrawContent(gx);
-            if (obj2 != null)
+            if (obj != null)
             {
-                gx.CurrentObject = obj2;
+                gx.CurrentObject = obj;
             }
         }
 
@@ -79,7 +79,7 @@ namespace DravoTec.NetIEClient.Annotation
             CommitBounds(false);
         }
 
-        internal void DrawContent(IGraphicsEx eng)
+        internal void DrawContent(IGraphicsEx gx)
         {
             Rectangle textRect = TextRect;
             // The centre is rounded up, so a rectangle from 0 to 9 turns about 5 rather than 4.
@@ -98,7 +98,7 @@ namespace DravoTec.NetIEClient.Annotation
             // becomes 2700.
             using (DrawText text = new DrawText(textColorValue, horizontalAlign, verticalAlign, mTextStyle, rotationQuarter * 900, true))
             {
-                text.DrawString(eng, MyFont, this.content, ref textRect);
+                text.DrawString(gx, MyFont, this.content, ref textRect);
             }
         }
 
@@ -157,7 +157,7 @@ namespace DravoTec.NetIEClient.Annotation
             {
                 return HitFlag.NoHit;
             }
-            Rectangle empty = Rectangle.Empty;
+            Rectangle area = Rectangle.Empty;
             HitFlag hitFlag = HitTest(pos);
             if (hitFlag > HitFlag.NoHit)
             {
@@ -167,17 +167,17 @@ namespace DravoTec.NetIEClient.Annotation
             // allowed.
             if ((editor == null) && ((AllowFlags & AnnotationFlags.Edit) == AnnotationFlags.Edit))
             {
-                empty = TextRect;
-                if (empty.Contains(pos))
+                area = TextRect;
+                if (area.Contains(pos))
                 {
                     return HitFlag.EditText;
                 }
             }
-            empty = DisplayBounds;
+            area = DisplayBounds;
             // The select area reaches 3 pixels past the bounds so that thin labels are easier to
             // pick.
-            empty.Inflate(3, 3);
-            if (!empty.Contains(pos))
+            area.Inflate(3, 3);
+            if (!area.Contains(pos))
             {
                 return HitFlag.NoHit;
             }
@@ -204,11 +204,10 @@ namespace DravoTec.NetIEClient.Annotation
             }
             if (!selected)
             {
-                TextBox editor = this.editor;
                 // The edited text is read back through the selection before the box is removed,
                 // and it becomes the label's content.
-                editor.SelectAll();
-                content = editor.SelectedText;
+                this.editor.SelectAll();
+                content = this.editor.SelectedText;
                 // Hiding, removing and refocusing can throw SecurityException when running with
                 // partial trust; those steps are skipped and the editor is still let go.
                 try
@@ -219,7 +218,7 @@ namespace DravoTec.NetIEClient.Annotation
                 catch (SecurityException)
                 {
                 }
-                editor.Dispose();
+                this.editor.Dispose();
                 this.editor = null;
                 // Without a container, as when the label is let go, there is no window to focus.
                 if (base.Container != null)
@@ -312,12 +311,12 @@ namespace DravoTec.NetIEClient.Annotation
             pers.Serialize("Orientation", ref this.rotationQuarter, 0);
             // Enum values go through the persist call boxed as Enum and are cast back, with
             // WordWrap and Near as the defaults.
-            this.mTextStyle = (DrawTextStyles)pers.Serialize("TextStyle", (Enum) mTextStyle, (Enum) DrawTextStyles.WordWrap);
+            this.mTextStyle = (DrawTextStyles)pers.Serialize("TextStyle", mTextStyle, DrawTextStyles.WordWrap);
             pers.Serialize("Text", ref content);
             pers.Serialize("TextColor", ref textColorValue);
             pers.Serialize("Font", ref activeFont);
-            this.horizontalAlign = (StringAlignment)pers.Serialize("Align", (Enum) this.horizontalAlign, (Enum) StringAlignment.Near);
-            this.verticalAlign = (StringAlignment)pers.Serialize("LineAlignment", (Enum) this.verticalAlign, (Enum) StringAlignment.Near);
+            this.horizontalAlign = (StringAlignment)pers.Serialize("Align", this.horizontalAlign, StringAlignment.Near);
+            this.verticalAlign = (StringAlignment)pers.Serialize("LineAlignment", this.verticalAlign, StringAlignment.Near);
         }
 
         protected override void Dispose(bool disposing)

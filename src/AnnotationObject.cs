@@ -605,27 +605,27 @@ namespace DravoTec.NetIEClient.Annotation {
       // steps and the handle walk still follows the stored corners.
       int width=(this.ObjectRect.Right-this.ObjectRect.Left)/2;
       int height=(this.ObjectRect.Bottom-this.ObjectRect.Top)/2;
-      int flag=4,flag1=5;
+      int mainDiagonal=4,antiDiagonal=5;
       // When exactly one axis is flipped, the two diagonal corner flags trade places so the corner
       // codes still fit the direction the corner faces on screen.
       if((width<0 && height>0) || (width>0 && height<0)) {
-        this.SwapValues(ref flag,ref flag1);
+        this.SwapValues(ref mainDiagonal,ref antiDiagonal);
       }
 
       r.Y=this.ObjectRect.Top-HandleRadius; r.X=this.ObjectRect.Left-HandleRadius; r.Width=2*HandleRadius; r.Height=2*HandleRadius;
-      if(r.Contains(pos)) return (HitFlag)(1344|flag);
+      if(r.Contains(pos)) return (HitFlag)(1344|mainDiagonal);
       r.Offset(width,0);
       if(r.Contains(pos)) return (HitFlag)323;
       r.Offset(width,0);
-      if(r.Contains(pos)) return (HitFlag)(2368|flag1);
+      if(r.Contains(pos)) return (HitFlag)(2368|antiDiagonal);
       r.Offset(0,height);
       if(r.Contains(pos)) return (HitFlag)2114;
       r.Offset(0,height);
-      if(r.Contains(pos)) return (HitFlag)(2624|flag);
+      if(r.Contains(pos)) return (HitFlag)(2624|mainDiagonal);
       r.Offset(-width,0);
       if(r.Contains(pos)) return (HitFlag)579;
       r.Offset(-width,0);
-      if(r.Contains(pos)) return (HitFlag)(1600|flag1);
+      if(r.Contains(pos)) return (HitFlag)(1600|antiDiagonal);
       r.Offset(0,-height);
       if(r.Contains(pos)) return (HitFlag)1090;
       return HitFlag.NoHit;

@@ -17,7 +17,7 @@ namespace DravoTec.NetIEClient.Annotation
 		const int halfVertexSize = vertexSize / 2;
 		int numVertex;
 		int activeVertex;
-		Point tempValue;
+		Point capturedVertex;
 		bool newVertex;
 		int vertexLength;
 		bool closed;
@@ -65,7 +65,7 @@ namespace DravoTec.NetIEClient.Annotation
 				if (r.Contains (point))
 				{
 					this.activeVertex = ii;
-					this.tempValue = this.vertices [ii];
+					this.capturedVertex = this.vertices [ii];
 					return HitFlag.NotCaptureVertex;
 				}
 			}
@@ -105,8 +105,8 @@ namespace DravoTec.NetIEClient.Annotation
 
 		internal override HitFlag GetHitFlag (int x, int y)
 		{
-			this.tempValue.X = x;
-			this.tempValue.Y = y;
+			this.capturedVertex.X = x;
+			this.capturedVertex.Y = y;
 			// Each click appends a vertex at the pointer. On the first click a second vertex is
 			// appended at the same spot, so the rubber-band segment has a start point and a moving
 			// end point.
@@ -131,7 +131,7 @@ namespace DravoTec.NetIEClient.Annotation
 				return;
 			// The dragged vertex is reset to the position captured at hit or click time, so each
 			// delta counts from that position and does not pile up over repeated calls.
-			this.vertices [this.activeVertex] = this.tempValue;
+			this.vertices [this.activeVertex] = this.capturedVertex;
 			if ((flag & HitFlag.SizeLeft) == HitFlag.SizeLeft)
 				this.vertices [this.activeVertex].X += dx;
 			if ((flag & HitFlag.SizeUp) == HitFlag.SizeUp)

@@ -67,12 +67,12 @@ namespace DravoTec.NetIEClient.Annotation
                 proposedSize.Width = proposedSize.Height;
                 proposedSize.Height = width;
             }
-            Rectangle boundsField = base.ObjectRect;
+            Rectangle bounds = base.ObjectRect;
             // Room is left for the border on both sides plus one pixel; a 50 pixel wide text with
             // a 2 pixel border gives a width of 55.
-            boundsField.Width = (proposedSize.Width + (base.BorderLine.Width * 2)) + 1;
-            boundsField.Height = (proposedSize.Height + (base.BorderLine.Width * 2)) + 1;
-            base.ObjectRect = boundsField;
+            bounds.Width = (proposedSize.Width + (base.BorderLine.Width * 2)) + 1;
+            bounds.Height = (proposedSize.Height + (base.BorderLine.Width * 2)) + 1;
+            base.ObjectRect = bounds;
             // The flag is cleared before CommitBounds, which also moves the editor to the new
             // bounds.
             sizeStale = false;
@@ -277,8 +277,8 @@ namespace DravoTec.NetIEClient.Annotation
 
         internal override bool ApplyZoom(Point newSize, Point oldSize)
         {
-            bool flag = base.ApplyZoom(newSize, oldSize);
-            if (flag && (newSize.Y < oldSize.Y))
+            bool changed = base.ApplyZoom(newSize, oldSize);
+            if (changed && (newSize.Y < oldSize.Y))
             {
                 Font myFont = MyFont;
                 // The font from before the zoom is kept so that RestoreBounds can put it back if
@@ -290,7 +290,7 @@ namespace DravoTec.NetIEClient.Annotation
                 // It runs only when the height shrinks and the base zoom reports a change.
                 this.activeFont = new Font(myFont.FontFamily, ((myFont.SizeInPoints * 96f) / 72f) * newSize.Y / oldSize.Y, myFont.Style, GraphicsUnit.Pixel, myFont.GdiCharSet, myFont.GdiVerticalFont);
             }
-            return flag;
+            return changed;
         }
 
         internal override void RestoreBounds()
@@ -351,10 +351,10 @@ namespace DravoTec.NetIEClient.Annotation
         {
             get
             {
-                Rectangle boundsField = this.DisplayBounds;
+                Rectangle bounds = this.DisplayBounds;
                 // The text area sits inside the border by its width on each side.
-                boundsField.Inflate(-base.BorderLine.Width, -base.BorderLine.Width);
-                return boundsField;
+                bounds.Inflate(-base.BorderLine.Width, -base.BorderLine.Width);
+                return bounds;
             }
         }
 

@@ -360,8 +360,8 @@ namespace DravoTec.NetIEClient.Annotation
             {
                 // Integer scaling, where the multiply comes before the divide to keep precision.
                 // For example, a radius of 5 with a new size of 100 and an old size of 200 gives 2.
-                // oldSize.Y (and oldSize.X whenever the Y values differ) must not be zero. X scaling is applied only when
-                // the Y values differ.
+                // oldSize.Y (and oldSize.X whenever the Y values differ) must not be zero. X
+                // scaling is applied only when the Y values differ.
                 m_cornerRadius = m_cornerRadius * newSize.Y / oldSize.Y;
                 m_shadow = m_shadow * newSize.Y / oldSize.Y;
                 m_arrowPt.X = m_arrowPt.Left * newSize.X / oldSize.X;

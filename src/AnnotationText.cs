@@ -286,8 +286,8 @@ namespace DravoTec.NetIEClient.Annotation
                 this.savedFont = activeFont;
                 this.fontSaved = true;
                 // The point size is turned into pixels at 96 per inch and scaled by newSize.Y /
-                // oldSize.Y; a 12 point font is 16 pixels, and a zoom from 200 to 100 gives 8 pixels.
-                // It runs only when the height shrinks and the base zoom reports a change.
+                // oldSize.Y; a 12 point font is 16 pixels, and a zoom from 200 to 100 gives 8
+                // pixels. It runs only when the height shrinks and the base zoom reports a change.
                 this.activeFont = new Font(myFont.FontFamily, ((myFont.SizeInPoints * 96f) / 72f) * newSize.Y / oldSize.Y, myFont.Style, GraphicsUnit.Pixel, myFont.GdiCharSet, myFont.GdiVerticalFont);
             }
             return changed;
